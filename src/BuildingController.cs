@@ -424,7 +424,7 @@ public class BuildingController : MonoBehaviour
             };
             payment.OnSpentHardForSoftAction = delegate (int amount)
             {
-                CyviVel.AnalyticsManager.HARDCURRENCYTRANSACTIONCONTEXT context = IsObstacle() ? CyviVel.AnalyticsManager.HARDCURRENCYTRANSACTIONCONTEXT.HardForMissingResourceForRemovingObstacle : CyviVel.AnalyticsManager.HARDCURRENCYTRANSACTIONCONTEXT.HardForMissingSoftDelete;
+                CyviVel.AnalyticsManager.HARDCURRENCYTRANSACTIONCONTEXT context = IsObstacle() ? CyviVel.AnalyticsManager.HARDCURRENCYTRANSACTIONCONTEXT.HardForMissingSoftDeconstructObstacle : CyviVel.AnalyticsManager.HARDCURRENCYTRANSACTIONCONTEXT.HardForMissingSoftDeconstructBuilding;
                 Messenger.Broadcast<int, CyviVel.AnalyticsManager.HARDCURRENCYTRANSACTIONCONTEXT, string>("hardCurrencySpent",
                     payment.giveRequirements[0].amount, context, ServerData.asset_id);
             };

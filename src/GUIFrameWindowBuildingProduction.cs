@@ -97,7 +97,7 @@ public class GUIFrameWindowBuildingProduction : GUIFrameWindow {
 			return;
 		}
 		
-		Levels curLevel = buildingData.levels[FocusedBuilding.Level];
+		BalancingBuildingLevel curLevel = buildingData.levels[FocusedBuilding.Level];
 		int? neededSlots = curLevel.slots;
 		if (neededSlots == null)
 		{

@@ -22,7 +22,7 @@ public class GUIFrameWindowInviteToGuild : GUIFrameWindow
 		DynamicScrollList<ScrollListEntry, GuildMemberData> scroll = new DynamicScrollList<ScrollListEntry, GuildMemberData>(Scroll, DummyEntry, ContentPanel);
 		scroll.ItemModifiers += FillEntryData;
 
-		serverScroll = new ServerScrollList<ScrollListEntry, GuildMemberData>(scroll);
+		serverScroll = new ServerScrollList<ScrollListEntry, GuildMemberData>(scroll, 10);
 		serverScroll.ContentUrl = "accounts/list";
 		serverScroll.DataListSubkey = "users";
 		serverScroll.EnableAutoLoading(false);

@@ -24,7 +24,7 @@ public class GUIFrameWindowJoinGuild : GUIFrameWindow
 		DynamicScrollList<ScrollListEntry, GuildData> scroll = new DynamicScrollList<ScrollListEntry, GuildData>(Scroll, DummyEntry, ContentPanel);
 		scroll.ItemModifiers += FillEntryData;
 
-		serverScroll = new ServerScrollList<ScrollListEntry, GuildData>(scroll);
+		serverScroll = new ServerScrollList<ScrollListEntry, GuildData>(scroll, 10);
 		serverScroll.ContentUrl = "social/guilds/list";
 		serverScroll.DataListSubkey = "guilds";
 		serverScroll.EnableAutoLoading(false);

@@ -103,7 +103,7 @@ public class MayorSlot_State_Producing : MayorSlotState {
     /// event happen only in the payment's success callback.
     /// </summary>
     void BoostProduction() {
-        var payment = new InventoryPayment {
+        InventoryPayment payment = null; payment = new InventoryPayment {
             giveRequirements = new System.Collections.Generic.List<BalancingRequirement>() {
                 new BalancingRequirement() {
                     amount = productionProcess.BoostCost,
@@ -222,7 +222,7 @@ public class MayorSlot_State_Producing : MayorSlotState {
         startAutomatedProcessRequest.negativeAction += (response) => {
             Debug.LogError($"Resync Inventory because of failed start of automated process {assetID} on server");
             GameMaster.Instance.Inventory.ResyncWithServer();
-            prodBuilding.ResyncWithServer(redrawVisuals: true);
+            prodBuilding.ResyncWithServer(reinitializeBuilding: true);
         };
         startAutomatedProcessRequest.Send();
     }

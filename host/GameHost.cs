@@ -1,0 +1,96 @@
+// The start: does the engine's part for the game. It starts the game server stand-in (or uses the
+// URL in GAME_SERVER_URI), builds the game's scenes when the game loads them and runs the frames.
+using System;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class GameHost
+{
+    public static GameServer.Server Server { get; private set; }
+
+    /// <summary>Starts the game as the program does: a fresh engine, the server, scene_Loading.</summary>
+    public static void Boot(string serverUri = null)
+    {
+        Engine.Reset();
+        Messenger.Cleanup();
+        if (Server != null)
+        {
+            Server.Dispose();
+            Server = null;
+        }
+        if (string.IsNullOrEmpty(serverUri))
+        {
+            Server = GameServer.Server.Start(0);
+            serverUri = Server.Url;
+        }
+        string uri = serverUri;
+        Engine.RegisterScene("scene_Loading", () => BuildLoading(uri));
+        Engine.RegisterScene("scene_Main", BuildMain);
+        Engine.RegisterScene("scene_GUI", BuildGUI);
+        SceneManager.LoadScene("scene_Loading");
+    }
+
+    public static void Main(string[] args)
+    {
+        Boot(Environment.GetEnvironmentVariable("GAME_SERVER_URI"));
+        while (true)
+        {
+            Engine.Step();
+            Thread.Sleep(16);
+        }
+    }
+
+    static GameObject Add(string name, Transform parent, params Type[] components)
+    {
+        GameObject go = new GameObject(name, components);
+        if (parent != null)
+        {
+            go.transform.SetParent(parent, false);
+        }
+        return go;
+    }
+
+    // A root GameMaster with its child managers, added first (it runs first in the script order).
+    static void BuildLoading(string serverUri)
+    {
+        Transform master = Add("GameMaster", null, typeof(GameMaster)).transform;
+        ServerEnvironmentData production = ScriptableObject.CreateInstance<ServerEnvironmentData>();
+        production.title = "Production";
+        production.serverURI = serverUri;
+        Add("ServerController", master, typeof(ServerController)).GetComponent<ServerController>().serverEnvironmentProduction = production;
+        Add("LevelManager", master, typeof(LevelManager));
+        Add("GameStateManager", master, typeof(GameStateManager));
+        Add("SceneLoadingManager", master, typeof(SceneLoadingManager));
+        Add("GTAssetBundleManager", master, typeof(GTAssetBundleManager));
+        Add("QuestManager", master, typeof(QuestManager));
+        Add("FacebookSDK", master, typeof(FacebookSDK));
+        Add("LocaManager", master, typeof(LocaManager));
+        Add("AdsManager", master, typeof(AdsManager));
+        Add("PushNotificationManager", master, typeof(PushNotificationManager));
+        Add("TimeManager", master, typeof(TimeManager));
+        Add("AnalyticsManager", master, typeof(CyviVel.AnalyticsManager));
+        Add("LoadingScreenGUI", null, typeof(LoadingScreenGUI));
+        Add("Console", null, typeof(Console));
+    }
+
+    static void BuildMain()
+    {
+        Add("CameraController", null, typeof(Camera), typeof(CameraController)).tag = "MainCamera";
+        Add("ConstructionManager", null, typeof(ConstructionManager));
+        Add("GridController", null, typeof(GridController));
+        Add("BuildingManager", null, typeof(BuildingManager));
+        Add("VillagerManager", null, typeof(VillagerManager));
+        Add("InputManager", null, typeof(InputManager));
+        Add("FlowerManager", null, typeof(FlowerManager));
+        Add("DecalsManager", null, typeof(DecalsManager));
+        Add("AudioManager", null, typeof(AudioManager));
+    }
+
+    // GUIController with its Canvas and CanvasGroup; its frames are found or made by the wiring.
+    static void BuildGUI()
+    {
+        Transform gui = Add("GUI", null, typeof(Canvas), typeof(CanvasGroup), typeof(GUIController)).transform;
+        Add("Tutorial", gui, typeof(TutorialController));
+    }
+}

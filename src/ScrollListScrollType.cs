@@ -1,0 +1,5 @@
+public enum ScrollListScrollType
+{
+    Vertical,
+    Horizontal
+}

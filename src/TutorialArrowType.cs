@@ -1,0 +1,6 @@
+public enum TutorialArrowType
+{
+    TAP,
+    SWIPE_PRODUCTION,
+    SWIPE_PLACE_BUILDING
+}
