@@ -1,9 +1,11 @@
 // The start: does the engine's part for the game. It starts the game server stand-in (or uses the
 // URL in GAME_SERVER_URI), builds the game's scenes when the game loads them and runs the frames.
 using System;
+using System.Collections.Concurrent;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 public static class GameHost
 {
@@ -25,17 +27,47 @@ public static class GameHost
             serverUri = Server.Url;
         }
         string uri = serverUri;
-        Engine.RegisterScene("scene_Loading", () => BuildLoading(uri));
-        Engine.RegisterScene("scene_Main", BuildMain);
-        Engine.RegisterScene("scene_GUI", BuildGUI);
+        Engine.RegisterScene("scene_Loading", () => BuildLoading(uri), Complete);
+        Engine.RegisterScene("scene_Main", BuildMain, Complete);
+        Engine.RegisterScene("scene_GUI", BuildGUI, Complete);
         SceneManager.LoadScene("scene_Loading");
     }
 
+    /// <summary>Presses the active, interactable button of that name, as a player's tap would.</summary>
+    public static bool Press(string name)
+    {
+        foreach (Button button in UnityEngine.Object.FindObjectsOfType<Button>())
+        {
+            if (button.name == name && button.interactable)
+            {
+                button.onClick.Invoke();
+                return true;
+            }
+        }
+        Debug.LogWarning("No button " + name + " to press");
+        return false;
+    }
+
+    // The player presses a shown button by typing its name, e.g. ConfirmButton in the terms consent window.
     public static void Main(string[] args)
     {
+        ConcurrentQueue<string> typed = new ConcurrentQueue<string>();
+        new Thread(() =>
+        {
+            string line;
+            while ((line = System.Console.ReadLine()) != null)
+            {
+                typed.Enqueue(line.Trim());
+            }
+        }) { IsBackground = true }.Start();
         Boot(Environment.GetEnvironmentVariable("GAME_SERVER_URI"));
         while (true)
         {
+            string name;
+            while (typed.TryDequeue(out name))
+            {
+                Press(name);
+            }
             Engine.Step();
             Thread.Sleep(16);
         }
@@ -49,6 +81,27 @@ public static class GameHost
             go.transform.SetParent(parent, false);
         }
         return go;
+    }
+
+    // Gives the wired objects the parts that a scene's objects hold beside their script.
+    static void Complete()
+    {
+        foreach (MonoBehaviour c in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
+        {
+            if (c is GUIFrame && c.GetComponentInChildren<CanvasGroup>(true) == null)
+            {
+                // The frame's content lies under its canvas group, which shows and hides it.
+                Transform group = Add("CanvasGroup", c.transform, typeof(CanvasGroup)).transform;
+                while (c.transform.childCount > 1)
+                {
+                    c.transform.GetChild(0).SetParent(group, false);
+                }
+            }
+            if (c is ProgressBar && c.GetComponentInParent<Slider>() == null)
+            {
+                c.gameObject.AddComponent<Slider>();
+            }
+        }
     }
 
     // A root GameMaster with its child managers, added first (it runs first in the script order).

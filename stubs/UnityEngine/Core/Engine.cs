@@ -16,6 +16,7 @@ namespace UnityEngine
 
         const BindingFlags AllInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
+        static readonly Dictionary<string, Action> sceneCompleters = new Dictionary<string, Action>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<Invocation> invokes = new List<Invocation>();
@@ -25,7 +26,8 @@ namespace UnityEngine
         static List<Component> deferred, toWire; // while a scene builder runs: components to wake, and those to wire first
         static SceneData building;
 
-        public static void RegisterScene(string name, Action build) { sceneBuilders[name] = build; }
+        // complete runs after the wiring, before Awake: the host adds there what the scene's wired objects hold.
+        public static void RegisterScene(string name, Action build, Action complete = null) { sceneBuilders[name] = build; sceneCompleters[name] = complete; }
         public static void RegisterResource(string path, Object asset) { Resources.registered[path] = asset; }
         public static GameObject CreatePrefab(string name) { return new GameObject(null, name); }
 
@@ -93,6 +95,7 @@ namespace UnityEngine
             SceneManager.loaded.Clear();
             SceneManager.active = null;
             sceneBuilders.Clear();
+            sceneCompleters.Clear();
             Resources.registered.Clear();
             Resources.placeholders.Clear();
             behaviours.Clear();
@@ -398,10 +401,17 @@ namespace UnityEngine
             building = s;
             deferred = new List<Component>();
             toWire = new List<Component>();
-            try { build(); }
-            catch (Exception e) { Debug.LogException(e); }
-            for (int i = 0; i < toWire.Count; i++)
-                if (!toWire[i].destroyed) WireFields(toWire[i], toWire[i].GetType(), toWire[i].gameObject, 0);
+            Action complete;
+            sceneCompleters.TryGetValue(s.name, out complete);
+            int i = 0;
+            foreach (Action step in new[] { build, complete })
+            {
+                if (step == null) continue;
+                try { step(); }
+                catch (Exception e) { Debug.LogException(e); }
+                for (; i < toWire.Count; i++)
+                    if (!toWire[i].destroyed) WireFields(toWire[i], toWire[i].GetType(), toWire[i].gameObject, 0);
+            }
             var added = deferred;
             deferred = toWire = null;
             building = null;
@@ -458,6 +468,8 @@ namespace UnityEngine
             foreach (FieldInfo f in Fields(type))
             {
                 if (!IsSerialized(f)) continue;
+                // A reference the inspector can't set stays null in a scene.
+                if (typeof(Object).IsAssignableFrom(f.FieldType) && f.IsDefined(typeof(HideInInspector), true)) continue;
                 object v = f.GetValue(target);
                 if (v == null)
                 {

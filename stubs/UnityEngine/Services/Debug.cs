@@ -37,7 +37,7 @@ namespace UnityEngine
                 text = message == null ? "Null" : message.ToString();
             string stackTrace = exception != null ? exception.StackTrace ?? "" : new System.Diagnostics.StackTrace(2, false).ToString();
             string prefix = type == LogType.Log ? "" : type == LogType.Warning ? "Warning: " : "Error: ";
-            System.Console.WriteLine(prefix + text);
+            System.Console.WriteLine(prefix + text + (exception != null ? "\n" + stackTrace : ""));
             Application.RaiseLog(text, stackTrace, type);
         }
     }
