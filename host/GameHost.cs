@@ -11,11 +11,15 @@ public static class GameHost
 {
     public static GameServer.Server Server { get; private set; }
 
+    /// <summary>How often the game has broadcast loadingFinished since the boot.</summary>
+    public static int VillagesLoaded { get; private set; }
+
     /// <summary>Starts the game as the program does: a fresh engine, the server, scene_Loading.</summary>
     public static void Boot(string serverUri = null)
     {
         Engine.Reset();
         Messenger.Cleanup();
+        VillagesLoaded = 0;
         if (Server != null)
         {
             Server.Dispose();
@@ -30,7 +34,28 @@ public static class GameHost
         Engine.RegisterScene("scene_Loading", () => BuildLoading(uri), Complete);
         Engine.RegisterScene("scene_Main", BuildMain, Complete);
         Engine.RegisterScene("scene_GUI", BuildGUI, Complete);
+        RegisterPrefabs();
         SceneManager.LoadScene("scene_Loading");
+    }
+
+    // The prefabs of the game's asset bundle, with the components their users look up; no art.
+    static void RegisterPrefabs()
+    {
+        int tapable = LayerMask.NameToLayer("Tapable");
+        Prefab("pref_BuildingContainer", tapable, typeof(BoxCollider), typeof(UnityEngine.AI.NavMeshObstacle), typeof(ColliderHolddownHandler), typeof(BuildingController));
+        Prefab("pref_VillagerMale", tapable, typeof(BoxCollider), typeof(Animator), typeof(VillagerController));
+        Prefab("pref_VillagerFemale", tapable, typeof(BoxCollider), typeof(Animator), typeof(VillagerController));
+    }
+
+    static void Prefab(string name, int layer, params Type[] components)
+    {
+        GameObject prefab = Engine.CreatePrefab(name);
+        prefab.layer = layer;
+        foreach (Type component in components)
+        {
+            prefab.AddComponent(component);
+        }
+        Engine.RegisterResource(name, prefab);
     }
 
     /// <summary>Presses the active, interactable button of that name, as a player's tap would.</summary>
@@ -97,6 +122,13 @@ public static class GameHost
                     c.transform.GetChild(0).SetParent(group, false);
                 }
             }
+            GUIFrameQuestBar questBar = c as GUIFrameQuestBar;
+            if (questBar != null && questBar.defaultItem.GetComponent<QuestBarItem>() == null)
+            {
+                questBar.defaultItem.AddComponent<Button>();
+                questBar.defaultItem.AddComponent<Animator>();
+                questBar.defaultItem.AddComponent<QuestBarItem>();
+            }
             if (c is ProgressBar && c.GetComponentInParent<Slider>() == null)
             {
                 c.gameObject.AddComponent<Slider>();
@@ -129,6 +161,11 @@ public static class GameHost
 
     static void BuildMain()
     {
+        Messenger.AddListener("loadingFinished", () =>
+        {
+            VillagesLoaded++;
+            Debug.Log("Loading finished: the village is loaded");
+        });
         Add("CameraController", null, typeof(Camera), typeof(CameraController)).tag = "MainCamera";
         Add("ConstructionManager", null, typeof(ConstructionManager));
         Add("GridController", null, typeof(GridController));

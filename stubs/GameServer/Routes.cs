@@ -112,7 +112,8 @@ namespace GameServer
                 { "serverstatus", r => Obj("api_version", Obj("min", ApiVersionMin)) },
                 { "localisation/*", r => Obj("localisation", Localisation) },
                 { "balancing/all", r => Balancing },
-                { "cdn/assets/platform/*", r => new JArray() },
+                { "cdn/assets/platform/*", r => new JArray(new JObject { ["url"] = "cdn/bundles/main", ["version"] = 1, ["hash"] = "" }) },
+                { "cdn/bundles/*", r => new JObject() },
 
                 // accounts
                 { "accounts/create", r =>

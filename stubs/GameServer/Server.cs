@@ -116,7 +116,7 @@ namespace GameServer
         int nextId = 1;
         Dictionary<string, Func<Request, JToken>> routes;
         static readonly HashSet<string> openRoutes = new HashSet<string> { "serverstatus", "localisation/*", "balancing/all",
-            "cdn/assets/platform/*", "accounts/create", "accounts/login/email", "accounts/login/facebook" };
+            "cdn/assets/platform/*", "cdn/bundles/*", "accounts/create", "accounts/login/email", "accounts/login/facebook" };
 
         public static DateTime Now { get { return DateTime.UtcNow; } }
 
