@@ -51,9 +51,9 @@ public class TimeManager : MonoBehaviour
 			List<System.DateTime> keys = new List<System.DateTime>(m_Timer.Keys);
 			foreach(System.DateTime time in keys)
 			{
-				// Server time is the UTC clock plus TimeHelper.serverClientTimeDiff, so callbacks
+				// Server time is the UTC clock minus TimeHelper.serverClientTimeDiff, so callbacks
 				// follow the server's clock rather than the device's.
-				var now = System.DateTime.UtcNow+ TimeHelper.serverClientTimeDiff;
+				var now = System.DateTime.UtcNow- TimeHelper.serverClientTimeDiff;
 				if (time <= now)
 				{
 					m_Timer[time].Invoke();

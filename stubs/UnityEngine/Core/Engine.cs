@@ -34,6 +34,7 @@ namespace UnityEngine
         public static void Step()
         {
             Time.BeginFrame();
+            DestroyDue(); // what was destroyed between frames goes before the frame's scene loads
             var ops = sceneOps.ToArray();
             sceneOps.Clear();
             foreach (Action op in ops) op();
@@ -58,10 +59,15 @@ namespace UnityEngine
             RunCoroutines(false);
             CallAll("LateUpdate");
             RunCoroutines(true);
-            foreach (PendingDestroy d in destroys.ToArray())
-                if (d.time <= Time.time) { destroys.Remove(d); DestroyNow(d.target); }
+            DestroyDue();
             behaviours.RemoveAll(b => b.destroyed);
             coroutines.RemoveAll(c => c.done);
+        }
+
+        static void DestroyDue()
+        {
+            foreach (PendingDestroy d in destroys.ToArray())
+                if (d.time <= Time.time) { destroys.Remove(d); DestroyNow(d.target); }
         }
 
         public static bool RunUntil(Func<bool> done, double timeoutSeconds, int frameMs = 10)
