@@ -1205,19 +1205,20 @@ public class BuildingController : MonoBehaviour
                 animator.SetTrigger("TAPPED");
             }
 
-            ClientCollectAllGoods();
+            bool collected = ClientCollectAllGoods();
 
             if (collectables.Count == 1 && collectables[0].IsAutomatedProductionCollectable)
             {
                 collectOnlyLocal = true;
             }
 
-            if (!collectOnlyLocal)
+            // A collect refused for storage is not sent; a paid boost is.
+            if (!collectOnlyLocal && (collected || wasBoosted))
                 CollectAllProductionsOnServer(wasBoosted);
         }
     }
 
-    private void ClientCollectAllGoods()
+    private bool ClientCollectAllGoods()
     {
         // Free capacity is computed once and then reduced for each collectable in turn. Only
         // assets with visible_in_inventory count. For example, capacity 50 with 40 stored leaves
@@ -1254,7 +1255,7 @@ public class BuildingController : MonoBehaviour
                     // The storage-full dialog is deferred by a short Invoke rather than shown
                     // inside the collect call.
                     Invoke("ShowStorageFullDialog", 0.01f);
-                    return;
+                    return false;
                 }
             }
         }
@@ -1282,6 +1283,7 @@ public class BuildingController : MonoBehaviour
         }
 
         collectables.Clear();
+        return true;
     }
 
     void ShowStorageFullDialog()

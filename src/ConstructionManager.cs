@@ -194,9 +194,9 @@ public class ConstructionManager : MonoBehaviour
         var ray = Camera.main.ScreenPointToRay(touchPositionScreen);
         var rayPre = Camera.main.ScreenPointToRay(touchPositionScreen - touchDeltaScreen);
         float distance = 0f;
-        // Both rays must hit the ground plane; distance ends up from the second ray but is applied
-        // to the first.
-        if (plane.Raycast(ray, out distance) && plane.Raycast(rayPre, out distance))
+        // Both rays must hit the ground plane; distance ends up from the second ray, the one it is
+        // applied to.
+        if (plane.Raycast(rayPre, out distance) && plane.Raycast(ray, out distance))
         {
             var hitPoint = ray.GetPoint(distance);
             return new Vector3(hitPoint.x, 0, hitPoint.z);

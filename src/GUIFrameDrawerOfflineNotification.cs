@@ -148,11 +148,14 @@ public class GUIFrameDrawerOfflineNotification : GUIFrameDrawer {
     {
         while (true)
         {
+            // Read before the request: its success broadcasts online_notification, and OnOnline
+            // clears isOffline before the reply is checked here.
+            bool wasOffline = isOffline;
             ServerResponse response = new ServerResponse(this, "serverstatus", null);
             yield return response.coroutine;
             // A non-null dataResponse while offline counts as the server being back. Outside the
             // loading scene a poll only waits, and OnOnline handles recovery.
-            if (isOffline && response.dataResponse != null)
+            if (wasOffline && response.dataResponse != null)
             {
                 if (inLoadingScene)
                 {

@@ -16,6 +16,8 @@ public class GUIFrameWindowDailyRewards : GUIFrameWindow
     public List<BalancingRequirement> rewards;
     public List<ImageTextItem> chests;
 
+    private BalancingRequirement currentReward;
+
     private ItemPool<ImageTextItem, BalancingRequirement> goodPool;
 
     public Button acceptButton;
@@ -44,17 +46,14 @@ public class GUIFrameWindowDailyRewards : GUIFrameWindow
     {
         acceptButton.onClick.RemoveListener(Singleton<GUIController>.Instance.HideCurrentFrame);
 
-        // Rewards are claimed on every Hide, whichever way the window was closed. SetRewards must
-        // run first, or this list is left unset.
-        GameMaster.Instance.Inventory.ClaimRewards(rewards, acceptButton.transform.position);
+        // Today's reward is claimed on every Hide, whichever way the window was closed. SetRewards
+        // must run first, or it is left unset.
+        GameMaster.Instance.Inventory.ClaimReward(currentReward, acceptButton.transform.position);
 
-        foreach (BalancingRequirement reward in rewards)
+        // Only hard currency is reported to analytics.
+        if (currentReward != null && currentReward.reference == "hard")
         {
-            // Only hard currency is reported to analytics.
-            if (reward.reference == "hard")
-            {
-                Messenger.Broadcast<int, CyviVel.AnalyticsManager.HARDCURRENCYEARNEDCONTEXT>("hardCurrencyEarned", reward.amount, CyviVel.AnalyticsManager.HARDCURRENCYEARNEDCONTEXT.DailyReward);
-            }
+            Messenger.Broadcast<int, CyviVel.AnalyticsManager.HARDCURRENCYEARNEDCONTEXT>("hardCurrencyEarned", currentReward.amount, CyviVel.AnalyticsManager.HARDCURRENCYEARNEDCONTEXT.DailyReward);
         }
 
         base.Hide();
@@ -67,6 +66,7 @@ public class GUIFrameWindowDailyRewards : GUIFrameWindow
     public void SetRewards(List<BalancingRequirement> rewards, int currentRewardIndex)
     {
         this.rewards = rewards;
+        currentReward = rewards[currentRewardIndex];
 
         goodPool.FillPool(rewards);
 

@@ -54,8 +54,9 @@ public class GUIFrameWindowLogin : GUIFrameWindow
         passwordPlaceholderText.color = normalPlaceholderColor;
         PasswordInput.text = string.Empty;
         
-        // Each Show adds the listener. Only a successful Facebook login removes it, so failures
-        // leave it registered.
+        // Removed before it is added, so repeated Shows keep one listener. A successful Facebook
+        // login removes it.
+        Messenger.RemoveListener<bool, string>("triedLoginWithFacebook", OnTriedLoginWithFacebook);
         Messenger.AddListener<bool, string>("triedLoginWithFacebook", OnTriedLoginWithFacebook);
 
         base.Show();

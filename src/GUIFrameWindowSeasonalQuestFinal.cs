@@ -184,9 +184,9 @@ public class GUIFrameWindowSeasonalQuestFinal : GUIFrameWindow
     public override void Hide()
     {
         acceptButton.onClick.RemoveListener(Singleton<GUIController>.Instance.HideCurrentFrame);
-        // Closing the window is what claims the rewards, and a new quest fetch follows it.
+        // Closing the window is what claims the rewards; removing the ended quest then fetches the
+        // new ones.
         ClaimRewards();
-        GameMaster.Instance.QuestManager.FetchNewQuests();
 
         // The effect anchors are reparented to the GUI controller, keeping world position, so the
         // spawned effects survive this window hiding.

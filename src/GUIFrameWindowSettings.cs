@@ -52,8 +52,6 @@ public class GUIFrameWindowSettings : GUIFrameWindow
 		pushEnabled.onValueChanged.AddListener((bool flag) =>
 		{
 			GameMaster.Instance.PushNotificationManager.PushEnabled = flag;
-			// Any change of the push toggle, on or off, records consent.
-			GameMaster.Instance.PushNotificationManager.SetConsent(true);
 
 			if (IsShown)
 				Messenger.Broadcast("buttonPressed");

@@ -61,7 +61,7 @@ public class GuildRequestedItem : MonoBehaviour
 		{
 			amount = RequestData.amount,
 			reference = RequestData.asset_id
-		}, false);
+		}, true);
 
 		GameMaster.Instance.Inventory.ExecuteRequirement(new BalancingRequirement
 		{

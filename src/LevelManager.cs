@@ -55,8 +55,8 @@ public class LevelManager : MonoBehaviour
         int curLvl = DetermineLevel(curXP);
         if (curLvl == -1)
         {
-            Debug.LogError("Couldn't determine current xp level! Setting to 0...");
-            curLvl = 0;
+            // XP at or past the last xp_sum: the top level, past the last entry, as a level-up reaches it.
+            curLvl = _levelingData.Count + 1;
         }
         SetLevel(curLvl);
 

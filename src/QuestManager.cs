@@ -166,8 +166,9 @@ public class QuestManager : MonoBehaviour
     /// </summary>
     private void SetResetTime(int questID, DateTime time)
     {
-        CancelInvoke("ResetQuests");
+        CancelInvoke("ResetQuest");
         nextEndingQuest = questID;
+        nextTimeToReset = time;
         Invoke("ResetQuest", TimeHelper.GetDurationToEndTime(time) + 1);
     }
 
@@ -178,7 +179,10 @@ public class QuestManager : MonoBehaviour
         nextTimeToReset = DateTime.MaxValue;
         foreach (QuestController quest in currentQuests.Values)
         {
-            // DateTime.Parse throws on an empty or missing ending_at.
+            if (string.IsNullOrEmpty(quest.ServerData.ending_at))
+            {
+                continue;
+            }
             DateTime questEndingAt = DateTime.Parse(quest.ServerData.ending_at);
             if (questEndingAt < nextTimeToReset)
             {
@@ -216,7 +220,7 @@ public class QuestManager : MonoBehaviour
 		}
 	}
 
-    private void ResetQues()
+    private void ResetQuest()
     {
         if(currentQuests.ContainsKey(nextEndingQuest))
         {

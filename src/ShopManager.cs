@@ -16,7 +16,7 @@ public class ShopManager : MonoBehaviour, IStoreListener
     /// Products kept from initialisation, so the shop can be redrawn later without starting the
     /// store again.
     /// </summary>
-    Product[] cachedProducts;
+    private static Product[] cachedProducts;
 
     /// <summary>
     /// Static, so the store connection outlives this component; Init starts the store only once.

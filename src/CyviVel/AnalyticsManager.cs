@@ -341,7 +341,7 @@ namespace CyviVel
                 {"currency", isoCurrencyCode},
                 {"amount_hard", amount}
             };
-            AnalyticsEvent.IAPTransaction("Bought_Hard_Currency_In_Shop", (float)price, "hard", storeProductID, null, null, extras);
+            AnalyticsEvent.IAPTransaction("Bought_Hard_Currency_In_Shop", (float)price, storeProductID, "hard", null, null, extras);
 
             // Register an Adjust event for buying Hard Currency.
             AdjustEvent adjustEvent = new AdjustEvent(AdjustEventToken.Purchase);

@@ -110,6 +110,8 @@ namespace GameServer
         public JArray DailyRewards, Achievements;
         public string ApiVersionMin = "1.0";
         public TimeSpan AdCooldown = TimeSpan.FromSeconds(30);
+        /// <summary>While set, every request gets 503 Service Unavailable, as a server that can't be reached.</summary>
+        public bool Unavailable;
         public string Url { get; private set; }
 
         HttpListener listener;
@@ -227,6 +229,7 @@ namespace GameServer
             JObject reply;
             try
             {
+                if (Unavailable) throw new Refused("unavailable", 503);
                 Request r = Parse(c.Request);
                 lock (Lock) reply = Handle(r);
             }

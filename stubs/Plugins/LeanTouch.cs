@@ -41,6 +41,14 @@ namespace Lean
         // True while the pointer is over the GUI; set by whoever simulates input.
         public static bool GuiInUse;
 
+        // A fresh start drops the handlers of the objects of an earlier start.
+        public static void Reset()
+        {
+            OnFingerDown = OnFingerDrag = OnFingerUp = OnFingerTap = OnFingerHeldSet = null;
+            OnPinch = null;
+            GuiInUse = false;
+        }
+
         public static void RaiseFingerDown(LeanFinger finger) { if (OnFingerDown != null) OnFingerDown(finger); }
 
         // Moves the finger to the new position, then reports the drag.

@@ -64,6 +64,23 @@ namespace UnityEngine
             coroutines.RemoveAll(c => c.done);
         }
 
+        // The player leaves the app (false) or comes back (true): OnApplicationFocus(bool) on every running behaviour.
+        public static void ApplicationFocus(bool hasFocus)
+        {
+            foreach (MonoBehaviour b in behaviours.ToArray())
+            {
+                if (!b.started || b.destroyed || !b.isEnabled || !Live(b.gameObject)) continue;
+                for (Type t = b.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                {
+                    MethodInfo m = t.GetMethod("OnApplicationFocus", AllInstance, null, new[] { typeof(bool) }, null);
+                    if (m == null) continue;
+                    try { m.Invoke(b, new object[] { hasFocus }); }
+                    catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+                    break;
+                }
+            }
+        }
+
         static void DestroyDue()
         {
             foreach (PendingDestroy d in destroys.ToArray())
@@ -112,6 +129,7 @@ namespace UnityEngine
             deferred = toWire = null;
             building = null;
             Time.Reset();
+            Input.Reset();
         }
 
         // ---- life cycle ----

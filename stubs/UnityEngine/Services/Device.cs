@@ -34,13 +34,20 @@ namespace UnityEngine
 
         // For the host and tests (e.g. KeyCode.Escape, the back key): the key reads as pressed down during the next frame only.
         public static void PressKey(KeyCode key) { pressedFrame[key] = Time.frameCount + 1; }
+
+        // A fresh engine forgets the presses: frame numbers start again from 0.
+        internal static void Reset() { pressedFrame.Clear(); mouseDownFrame = -1; }
         public static bool multiTouchEnabled = true;
         public static Vector3 mousePosition = Vector3.zero;
         public static int touchCount { get { return 0; } }
 
         public static bool GetKeyDown(KeyCode key) { int frame; return pressedFrame.TryGetValue(key, out frame) && frame == Time.frameCount; }
         public static bool GetKey(KeyCode key) { return GetKeyDown(key); }
-        public static bool GetMouseButtonDown(int button) { return false; }
+        static int mouseDownFrame = -1;
+
+        // For tests: a tap at that screen point, the left button read as pressed down during the next frame only.
+        public static void PressMouse(Vector3 position) { mousePosition = position; mouseDownFrame = Time.frameCount + 1; }
+        public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDownFrame == Time.frameCount; }
         public static bool GetMouseButton(int button) { return false; }
         public static bool GetMouseButtonUp(int button) { return false; }
         public static float GetAxis(string axisName) { return 0f; }
