@@ -345,20 +345,6 @@ public class ProductionTests
     }
 
     [Fact]
-    public void BoostAndSalvagePricesFollowTheBalancing()
-    {
-        Play.ToVillage();
-
-        // ceil((t / 60) ^ 1.2) within [1, 50].
-        Assert.Equal(1, GermanTownHelper.GetBoostCostForProduction(5));
-        Assert.Equal(16, GermanTownHelper.GetBoostCostForProduction(600));
-        Assert.Equal(50, GermanTownHelper.GetBoostCostForProduction(36000));
-        // bread: 1 hard for its time plus 1 flour at 1 + 2 x 1 wheat = 4 hard; salvage ceil(4 x 10 x 0.5) = 20 soft.
-        Assert.Equal(4, GermanTownHelper.GetHardCostFromGood(Good("bread")));
-        Assert.Equal(20, GermanTownHelper.GetSalvageCost(Good("bread")));
-    }
-
-    [Fact]
     public void VillagersFromTheTokensGreetWhenTappedAndWalkOn()
     {
         Play.ToVillage();

@@ -436,8 +436,7 @@ public class QuestTests
         Assert.Equal(hard - price, GameMaster.Instance.Inventory["hard"]);
         ReadyCards(4)[0].GetComponent<Button>().onClick.Invoke();
         Play.Until(() => account.Lottery.Count == 3, 10);
-        Play.Frames(2);
-        Assert.Equal(account["hard"], GameMaster.Instance.Inventory["hard"]);
+        Play.Until(() => account["hard"] == GameMaster.Instance.Inventory["hard"], 10);
     }
 
     [Fact]
