@@ -257,8 +257,7 @@ public class QuestTests
         cards[0].GetComponent<Button>().onClick.Invoke();
         Assert.Equal(reference, cards[0].Good.GoodData.asset_id);
         Play.Until(() => account.Lottery.Count == 4, 10);
-        Play.Frames(2);
-        Assert.Equal(account[reference], GameMaster.Instance.Inventory[reference]);
+        Play.Until(() => account[reference] == GameMaster.Instance.Inventory[reference], 10);
         Assert.Equal(4, Object.FindObjectsOfType<Lottery.CardController>().Length);
     }
 
@@ -423,7 +422,7 @@ public class QuestTests
         window.LotteryManager.WelcomePanel.StartButton.ButtonComponent.onClick.Invoke();
         window.LotteryManager.WelcomePanel.StartButton.ButtonComponent.onClick.Invoke();
         ReadyCards(5)[0].GetComponent<Button>().onClick.Invoke();
-        Play.Until(() => game.DrawAgainButton.gameObject.activeSelf, 10);
+        Play.Until(() => game.DrawAgainButton.gameObject.activeSelf && account.Lottery.Count == 4, 10);
         int price = (int)account.Lottery[0]["actions"]["GIVE"][0]["a"];
         Assert.Equal(price.ToString(), game.DrawAgainButton.ButtonText.text);
         Assert.False(game.PlayAgainButton.gameObject.activeSelf);
