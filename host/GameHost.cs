@@ -262,7 +262,7 @@ public static class GameHost
             }
             if (c is GUIFrameDrawerConstruction && c.GetComponentInChildren<AdditionalConfirmButton>(true) == null)
             {
-                Add("BoostButton", c.GetComponentInChildren<CanvasGroup>(true).transform, typeof(Button), typeof(Animator), typeof(AdditionalConfirmButton));
+                ConfirmButton("BoostButton", c.GetComponentInChildren<CanvasGroup>(true).transform);
             }
         }
     }
@@ -352,7 +352,7 @@ public static class GameHost
         if (window.MayorSlot.BoostProductionButton == window.BoostProductionButton)
         {
             // The mayor slot's own boost button, not the window's found in the scene.
-            window.MayorSlot.BoostProductionButton = Add("BoostProductionButton", window.MayorSlot.transform, typeof(Button), typeof(Animator), typeof(AdditionalConfirmButton)).GetComponent<AdditionalConfirmButton>();
+            window.MayorSlot.BoostProductionButton = ConfirmButton("BoostProductionButton", window.MayorSlot.transform);
         }
         if (window.autoScroll.autoScrollCurve.length == 0)
         {
