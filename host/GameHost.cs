@@ -138,6 +138,11 @@ public static class GameHost
     {
         foreach (MonoBehaviour c in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
         {
+            GUIController gui = c as GUIController;
+            if (gui != null && gui.buttons.friendListButton.GetComponent<DrawerButtonController>() == null)
+            {
+                CompleteGUI(gui);
+            }
             if (c is GUIFrame && c.GetComponentInChildren<CanvasGroup>(true) == null)
             {
                 // The frame's content lies under its canvas group, which shows and hides it.
@@ -150,9 +155,10 @@ public static class GameHost
             GUIFrameQuestBar questBar = c as GUIFrameQuestBar;
             if (questBar != null && questBar.defaultItem.GetComponent<QuestBarItem>() == null)
             {
-                questBar.defaultItem.AddComponent<Button>();
+                // A tap on a quest shows its window.
+                Button open = questBar.defaultItem.AddComponent<Button>();
                 questBar.defaultItem.AddComponent<Animator>();
-                questBar.defaultItem.AddComponent<QuestBarItem>();
+                open.onClick.AddListener(questBar.defaultItem.AddComponent<QuestBarItem>().DisplayQuestInfo);
                 // The quest bar is part of the HUD, shown from the start.
                 questBar.showAtStart = true;
             }
@@ -280,6 +286,25 @@ public static class GameHost
         }
         Button open = menu.GetComponentInParent<GUIController>().buttons.buildMenuButton;
         open.gameObject.AddComponent<DrawerButtonController>().targetDrawer = menu;
+    }
+
+    // The GUI's openers: a tap beside the open frame closes it; the friends drawer's button; HUD buttons for the
+    // settings and the lottery; the credits in the settings; the leaderboard and achievements in the town hall.
+    // (The GUI comes before its frames, whose content then moves under their canvas groups.)
+    static void CompleteGUI(GUIController gui)
+    {
+        gui.backgroundCloseButton.onClick.AddListener(gui.HideCurrentFrame);
+        gui.buttons.friendListButton.gameObject.AddComponent<DrawerButtonController>().targetDrawer = gui.frames.friendsMenu;
+        Opener("SettingsButton", gui.frames.ownGUI, gui.frames.settings.Show);
+        Opener("LotteryButton", gui.frames.ownGUI, UnityEngine.Object.FindObjectOfType<Lottery.LotteryGUIFrameWindow>().Show);
+        Opener("CreditsButton", gui.frames.settings.transform, UnityEngine.Object.FindObjectOfType<GUIFrameWindowCredits>().Show);
+        Opener("LeaderboardButton", gui.frames.townhallWindow.transform, UnityEngine.Object.FindObjectOfType<GUIFrameWindowLeaderboard>().Show);
+        Opener("AchievementsButton", gui.frames.townhallWindow.transform, gui.frames.achievementsWindow.Show);
+    }
+
+    static void Opener(string name, Transform parent, UnityEngine.Events.UnityAction show)
+    {
+        Add(name, parent, typeof(Button)).GetComponent<Button>().onClick.AddListener(show);
     }
 
     // The guild window's tabs (one group, animators), the trade tab showing its page, its requested-goods row template.

@@ -48,6 +48,14 @@ static class Play
         Until(() => GameHost.VillagesLoaded == 1, 30);
     }
 
+    /// <summary>The guild button in the friends drawer, shown while the player holds a guild token.</summary>
+    public static void PressGuildButton()
+    {
+        GameMaster.Instance.Inventory["guild_token"] = 1;
+        Assert.True(GameHost.Press("friendListButton"));
+        Assert.True(GameHost.Press("GuildButton"));
+    }
+
     public static GameServer.Account Account()
     {
         return Server.FindAccount(GameMaster.Instance.UserConfig.ServerData.auth_token);

@@ -63,7 +63,7 @@ public class QuestTests
         Assert.Equal(NotificationState.fresh, quest.NotificationState);
         lock (Play.Server.Lock) Play.Server.Add(Play.Account(), "wheat", 3);
 
-        quest.questBarItem.DisplayQuestInfo();
+        quest.questBarItem.ButtonComponent.onClick.Invoke();
 
         Assert.True(Gui.frames.questInfoStandard.IsShown);
         Play.Until(() => quest.NotificationState == NotificationState.completed);
@@ -83,7 +83,7 @@ public class QuestTests
         Play.Until(() => quest.NotificationState == NotificationState.completed && GameMaster.Instance.Inventory["wheat"] == 10);
         int soft = account["soft"];
 
-        quest.questBarItem.DisplayQuestInfo();
+        quest.questBarItem.ButtonComponent.onClick.Invoke();
         Assert.True(Gui.frames.questInfoStandard.AcceptButton.gameObject.activeSelf);
         Gui.frames.questInfoStandard.AcceptButton.onClick.Invoke();
 
@@ -208,7 +208,7 @@ public class QuestTests
         int hard = GameMaster.Instance.Inventory["hard"];
 
         // any gamestate reply brings the reached stage: here the one that marks a quest seen
-        ((QuestControllerStandard)Quest("stquest_wheat")).questBarItem.DisplayQuestInfo();
+        ((QuestControllerStandard)Quest("stquest_wheat")).questBarItem.ButtonComponent.onClick.Invoke();
         AchievementPopupController popup = Gui.achievementPopup;
         Play.Until(() => popup.IsShown);
         Assert.Equal("Farmer", popup.achievementText.text);
@@ -217,7 +217,8 @@ public class QuestTests
         Play.Until(() => GameMaster.Instance.Inventory["hard"] == hard + 2, 5);
         Assert.Equal(account["hard"], GameMaster.Instance.Inventory["hard"]);
 
-        Gui.frames.achievementsWindow.Show();
+        GameMaster.Instance.BuildingManager.FindFirstBuildingWithAssetID("town_hall").Tapped();
+        Assert.True(GameHost.Press("AchievementsButton"));
         AchievementsEntry entry = null;
         Play.Until(() => (entry = Object.FindObjectsOfType<AchievementsEntry>().FirstOrDefault(e => e.title.text == "Farmer")) != null);
         Assert.Equal("10 / 50", entry.progress.text);
@@ -238,7 +239,7 @@ public class QuestTests
         Play.ToVillage();
         GameServer.Account account = Play.Account();
         Lottery.LotteryGUIFrameWindow window = Object.FindObjectOfType<Lottery.LotteryGUIFrameWindow>();
-        window.Show();
+        Assert.True(GameHost.Press("LotteryButton"));
         Lottery.LotteryWelcomePanel welcome = window.LotteryManager.WelcomePanel;
         Assert.Equal("5", welcome.StartButton.ButtonText.text);
         int hard = GameMaster.Instance.Inventory["hard"];
@@ -266,7 +267,7 @@ public class QuestTests
     {
         Play.ToVillage();
         Lottery.LotteryGUIFrameWindow window = Object.FindObjectOfType<Lottery.LotteryGUIFrameWindow>();
-        window.Show();
+        Assert.True(GameHost.Press("LotteryButton"));
         AdditionalConfirmButton start = window.LotteryManager.WelcomePanel.StartButton;
         int hard = GameMaster.Instance.Inventory["hard"];
 
@@ -368,7 +369,9 @@ public class QuestTests
         Quests.FetchNewQuests();
         Play.Until(() => Quests.CurrentGuildQuest != null);
         GuildQuestPanel panel = Gui.frames.guildWindow.GetComponentInChildren<GuildQuestPanel>(true);
-        panel.Show();
+        Play.PressGuildButton();
+        Play.Until(() => Gui.frames.guildWindow.IsShown);
+        Gui.frames.guildWindow.questTab.isOn = true;
         Assert.Equal(guild.Quest["title"].ToString(), panel.QuestName.text);
 
         panel.ContributeButton.onClick.Invoke();
@@ -397,7 +400,7 @@ public class QuestTests
         Assert.Equal(1, quest.GetMissingAmount(quest.TotalTargetRequirements[0]));
         Assert.Equal(-3, quest.GetMissingAmount(quest.TotalTargetRequirements[1]));
 
-        quest.questBarItem.DisplayQuestInfo();
+        quest.questBarItem.ButtonComponent.onClick.Invoke();
 
         GUIFrameWindowQuestInfoStandard window = Gui.frames.questInfoStandard;
         Assert.False(window.AcceptButton.gameObject.activeSelf);
@@ -417,7 +420,7 @@ public class QuestTests
         Play.ToVillage();
         GameServer.Account account = Play.Account();
         Lottery.LotteryGUIFrameWindow window = Object.FindObjectOfType<Lottery.LotteryGUIFrameWindow>();
-        window.Show();
+        Assert.True(GameHost.Press("LotteryButton"));
         Lottery.LotteryGamePanel game = window.LotteryManager.GamePanel;
         window.LotteryManager.WelcomePanel.StartButton.ButtonComponent.onClick.Invoke();
         window.LotteryManager.WelcomePanel.StartButton.ButtonComponent.onClick.Invoke();

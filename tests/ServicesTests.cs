@@ -51,7 +51,7 @@ public class ServicesTests
     {
         Play.ToVillage();
         GUIFrameWindowSettings settings = Gui.frames.settings;
-        settings.Show();
+        Assert.True(GameHost.Press("SettingsButton"));
         Assert.True(settings.pushEnabled.isOn);
 
         settings.pushEnabled.OnPointerClick(null);
@@ -70,7 +70,7 @@ public class ServicesTests
     {
         Play.ToVillage();
         GUIFrameWindowSettings settings = Gui.frames.settings;
-        settings.Show();
+        Assert.True(GameHost.Press("SettingsButton"));
         Play.Server.Localisation["gui"]["empty_fail"] = "Bitte ausfüllen";
         CultureInfo culture = Thread.CurrentThread.CurrentCulture;
         try
@@ -94,7 +94,7 @@ public class ServicesTests
         int accounts = Play.Server.Accounts.Count;
         // Logged in by e-mail, so the settings offer the logout.
         GameMaster.Instance.UserConfig.ServerData.email = "mayor@example.com";
-        Gui.frames.settings.Show();
+        Assert.True(GameHost.Press("SettingsButton"));
         Assert.True(GameHost.Press("logoutButton"));
         Assert.Equal("", PlayerPrefs.GetString("auth_token"));
         Play.Until(() => GameHost.VillagesLoaded == 2, 30);
@@ -106,7 +106,7 @@ public class ServicesTests
     public void GuestClaimsTheAccountByEmail()
     {
         Play.ToVillage();
-        Gui.frames.settings.Show();
+        Assert.True(GameHost.Press("SettingsButton"));
         Assert.True(GameHost.Press("loginButton"));
         GUIFrameWindowLogin login = Gui.frames.loginWindow;
         Assert.True(login.IsShown);
@@ -178,10 +178,10 @@ public class ServicesTests
         try
         {
             // The login window is opened twice; the game restarts once.
-            Gui.frames.settings.Show();
+            Assert.True(GameHost.Press("SettingsButton"));
             Assert.True(GameHost.Press("loginButton"));
             Assert.True(GameHost.Press("closeButton"));
-            Gui.frames.settings.Show();
+            Assert.True(GameHost.Press("SettingsButton"));
             Assert.True(GameHost.Press("loginButton"));
             com.adjust.sdk.Adjust.TrackedEvents.Clear();
             Assert.True(GameHost.Press("loginWithFB"));
@@ -350,14 +350,15 @@ public class ServicesTests
     {
         Play.ToVillage();
         AudioManager audio = GameMaster.Instance.AudioManager;
-        Gui.frames.settings.Show();
+        Assert.True(GameHost.Press("SettingsButton"));
         Assert.Equal("snd_window_popup", audio.Sound.clip.name);
         Gui.frames.settings.soundEnabled.OnPointerClick(null);
         Assert.Equal("snd_button_pressed", audio.Sound.clip.name);
         float volume;
         audio.master.GetFloat("SoundVolume", out volume);
         Assert.Equal(-80f, volume);
-        Gui.HideCurrentFrame();
+        Assert.True(GameHost.Press("backgroundCloseButton"));
+        Assert.False(Gui.frames.settings.IsShown);
         Assert.Equal("snd_window_close", audio.Sound.clip.name);
     }
 
@@ -365,7 +366,7 @@ public class ServicesTests
     public void SettingsShowTheVersionAndOpenTheSupportMailAndWebsite()
     {
         Play.ToVillage();
-        Gui.frames.settings.Show();
+        Assert.True(GameHost.Press("SettingsButton"));
         Play.Frames(0.1);
         VersionNumberUUID version = Gui.frames.settings.GetComponentInChildren<VersionNumberUUID>();
         Assert.Equal("1.0.0 - " + UserConfig.UUID + " - Server Environment: Production", version.label.text);
@@ -383,10 +384,11 @@ public class ServicesTests
     {
         Play.ToVillage();
         GUIFrameWindowCredits credits = UnityEngine.Object.FindObjectOfType<GUIFrameWindowCredits>();
-        credits.Show();
+        Assert.True(GameHost.Press("SettingsButton"));
+        Assert.True(GameHost.Press("CreditsButton"));
         ScrollRect scroll = credits.creditsAutoScroll.GetComponent<ScrollRect>();
         Play.Until(() => scroll.verticalNormalizedPosition < 0.9f);
-        credits.Hide();
+        Assert.True(GameHost.Press("backgroundCloseButton"));
         float stopped = scroll.verticalNormalizedPosition;
         Play.Frames(0.2);
         Assert.Equal(stopped, scroll.verticalNormalizedPosition);
@@ -396,7 +398,7 @@ public class ServicesTests
     public void BackKeyClosesTheWindowThenAsksToQuit()
     {
         Play.ToVillage();
-        Gui.frames.settings.Show();
+        Assert.True(GameHost.Press("SettingsButton"));
         Input.PressKey(KeyCode.Escape);
         Play.Frames(0.1);
         Assert.False(Gui.frames.settings.IsShown);

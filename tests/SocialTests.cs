@@ -35,7 +35,7 @@ public class SocialTests
 
     static void OpenGuild()
     {
-        Frames.guildWindow.Show();
+        Play.PressGuildButton();
         Play.Until(() => Frames.guildWindow.IsShown);
     }
 
@@ -62,7 +62,7 @@ public class SocialTests
     public void GuildWindowOpensByTheGuildStatus()
     {
         Play.ToVillage();
-        Frames.guildWindow.Show();
+        Play.PressGuildButton();
         Play.Until(() => Frames.createJoinGuild.IsShown);
         Assert.False(Frames.guildWindow.IsShown);
         Singleton<GUIController>.Instance.HideCurrentFrame();
@@ -78,7 +78,7 @@ public class SocialTests
     public void CreatingAGuildMakesThePlayerItsAdmin()
     {
         Play.ToVillage();
-        Frames.guildWindow.Show();
+        Play.PressGuildButton();
         Play.Until(() => Frames.createJoinGuild.IsShown);
         Click(Frames.createJoinGuild.createGuildButton);
         Play.Until(() => Frames.createGuild.IsShown);
@@ -99,7 +99,7 @@ public class SocialTests
     public void JoiningAGuildFromTheListOpensIt()
     {
         Play.ToVillage();
-        Frames.guildWindow.Show();
+        Play.PressGuildButton();
         Play.Until(() => Frames.createJoinGuild.IsShown);
         Click(Frames.createJoinGuild.joinGuildButton);
         ScrollListEntry row = Row(Frames.joinGuild, "Hilltop");
@@ -130,7 +130,7 @@ public class SocialTests
     {
         Play.ToVillage();
         InHilltop("invited");
-        Frames.guildWindow.Show();
+        Play.PressGuildButton();
         Play.Until(() => Frames.confirmationDialoge.IsShown);
         Assert.Equal("Hilltop invites you to join.", Frames.confirmationDialoge.BodyText.text);
         Click(Frames.confirmationDialoge.YesButton);
@@ -145,7 +145,7 @@ public class SocialTests
     {
         Play.ToVillage();
         InHilltop("invited");
-        Frames.guildWindow.Show();
+        Play.PressGuildButton();
         Play.Until(() => Frames.confirmationDialoge.IsShown);
         Click(Frames.confirmationDialoge.NoButton);
         Play.Until(() => Play.Account().GuildStatus == "none");
@@ -181,7 +181,7 @@ public class SocialTests
         Click(Frames.confirmationDialoge.YesButton);
         Play.Until(() => Play.Account().GuildStatus == "none");
 
-        Frames.guildWindow.Show();
+        Play.PressGuildButton();
         Play.Until(() => Frames.createJoinGuild.IsShown);
     }
 
@@ -283,7 +283,7 @@ public class SocialTests
     public void FriendsListShowsThePlayersAndSharesAnInvite()
     {
         Play.ToVillage();
-        Frames.friendsMenu.Show();
+        Assert.True(GameHost.Press("friendListButton"));
         Play.Until(() => Frames.friendsMenu.GetComponentsInChildren<ImageTextItem>().Any(i => i.text.text == "Ben"));
         string[] others = Play.Server.Accounts.Values.Where(a => a != Play.Account()).Select(a => a.Username).OrderBy(n => n).ToArray();
         Assert.Equal(others, Frames.friendsMenu.GetComponentsInChildren<ImageTextItem>().Select(i => i.text.text).OrderBy(n => n));
@@ -299,7 +299,7 @@ public class SocialTests
         Play.ToVillage();
         GameServer.Account anna = Player("Anna");
         BuildingManager buildings = GameMaster.Instance.BuildingManager;
-        Frames.friendsMenu.Show();
+        Assert.True(GameHost.Press("friendListButton"));
         ImageTextItem row = null;
         Play.Until(() => (row = Frames.friendsMenu.GetComponentsInChildren<ImageTextItem>().FirstOrDefault(i => i.text.text == "Anna")) != null);
         Click(row.buttonComponent);
@@ -328,7 +328,8 @@ public class SocialTests
             Play.Server.NewAccount(null);
         }
         GUIFrameWindowLeaderboard board = Object.FindObjectOfType<GUIFrameWindowLeaderboard>();
-        board.Show();
+        GameMaster.Instance.BuildingManager.FindFirstBuildingWithAssetID("town_hall").Tapped();
+        Assert.True(GameHost.Press("LeaderboardButton"));
         ScrollListEntry anna = Row(board, "Anna");
         Assert.Equal("1", anna.MainText.text);
         Assert.Equal(1200.ToString("N0"), anna.TertiaryText.text);

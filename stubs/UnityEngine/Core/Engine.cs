@@ -26,6 +26,8 @@ namespace UnityEngine
         static List<Component> deferred, toWire; // while a scene builder runs: components to wake, and those to wire first
         static SceneData building;
 
+        internal static bool Building { get { return building != null; } }
+
         // complete runs after the wiring, before Awake: the host adds there what the scene's wired objects hold.
         public static void RegisterScene(string name, Action build, Action complete = null) { sceneBuilders[name] = build; sceneCompleters[name] = complete; }
         public static void RegisterResource(string path, Object asset) { Resources.registered[path] = asset; }
@@ -623,7 +625,9 @@ namespace UnityEngine
             object mapped;
             if (v is Object) return map.TryGetValue(v, out mapped) ? mapped : v;
             Type t = v.GetType();
-            if (t.IsValueType || v is string || v is Delegate || depth > 7) return v;
+            var call = v as Delegate;
+            if (call != null) return call.Target != null && map.TryGetValue(call.Target, out mapped) ? Delegate.CreateDelegate(t, mapped, call.Method) : v;
+            if (t.IsValueType || v is string || depth > 7) return v;
             var array = v as Array;
             if (array != null)
             {

@@ -13,10 +13,12 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase<TAction> where TAction : System.Delegate
     {
         protected readonly List<TAction> listeners = new List<TAction>();
-        public void AddListener(TAction call) { listeners.Add(call); }
+        // The calls a scene sets (added while it is built): Instantiate keeps them, bound to the copy's own objects.
+        [SerializeField] List<TAction> persistentCalls = new List<TAction>();
+        public void AddListener(TAction call) { (Engine.Building ? persistentCalls : listeners).Add(call); }
         public void RemoveListener(TAction call) { listeners.Remove(call); }
         public void RemoveAllListeners() { listeners.Clear(); }
-        protected TAction[] Snapshot() { return listeners.ToArray(); }
+        protected TAction[] Snapshot() { var all = new List<TAction>(persistentCalls); all.AddRange(listeners); return all.ToArray(); }
     }
 
     [System.Serializable]
