@@ -324,6 +324,28 @@ public class ProductionTests
     }
 
     [Fact]
+    public void TheMayorSlotsBoostShowsOnceTheServerStartedTheProductionAndEndsIt()
+    {
+        GameServer.Account account = ToVillageAtLevel2(a => a.AutomatedUnlock = System.DateTime.UtcNow.AddDays(1));
+        AutomatedProduction.MayorSlot mayorSlot = ProductionWindow.MayorSlot;
+        Building("farm").Tapped();
+        Play.Frames(0.1);
+        int hard = account["hard"];
+        int wheat = account["wheat"];
+        DragGood("wheat", mayorSlot.productionSlot);
+
+        // pressed twice as soon as it shows (the window has a boost button of the same name)
+        Play.Until(() => mayorSlot.BoostProductionButton.gameObject.activeInHierarchy);
+        mayorSlot.BoostProductionButton.ButtonComponent.onClick.Invoke();
+        mayorSlot.BoostProductionButton.ButtonComponent.onClick.Invoke();
+
+        Play.Until(() => account.AutomatedProcess == null);
+        Assert.True(account["hard"] < hard);
+        Assert.Equal(wheat + 1, account["wheat"]);
+        Play.Until(() => Master.Inventory["hard"] == account["hard"] && Master.Inventory["wheat"] == wheat + 1);
+    }
+
+    [Fact]
     public void AMayorSlotUnlockExpiresAndARenewalCostsHardByLevel()
     {
         GameServer.Account account = ToVillageAtLevel2(a => a.AutomatedUnlock = System.DateTime.UtcNow.AddSeconds(5));

@@ -23,7 +23,8 @@ public class MayorSlot_State_Producing : MayorSlotState {
         mayorSlot.BoostProductionButton.OnConfirmedClick += BoostProduction;
         mayorSlot.BoostProductionButton.ResetState();
 
-        mayorSlot.BoostProductionButton.gameObject.SetActive(true);
+        // A dropped good's boost shows once the server has started it, as the boost collects it by its id.
+        mayorSlot.BoostProductionButton.gameObject.SetActive(producable == null);
         mayorSlot.ProductionTimerText.gameObject.SetActive(true);
         mayorSlot.UnlockTimerText.gameObject.SetActive(true);
         mayorSlot.HardCurrencyPanel.gameObject.SetActive(false);
@@ -210,6 +211,7 @@ public class MayorSlot_State_Producing : MayorSlotState {
         startAutomatedProcessRequest.positiveAction += (mayorSlotServerData) => {
             mayorSlot.mayorSlotServerData = mayorSlotServerData;
             mayorSlot.processServerData = mayorSlotServerData.ToProcessServerData();
+            mayorSlot.BoostProductionButton.gameObject.SetActive(true);
 
             DateTime nowUTC = DateTime.UtcNow;
             // Converts the server end time to a local duration. Example: ending_at 100 s after now
