@@ -182,6 +182,25 @@ public static class GameHost
                     daily.chests.Add(Add("Chest" + i, daily.GetComponentInChildren<CanvasGroup>(true).transform, typeof(ImageTextItem)).GetComponent<ImageTextItem>());
                 }
             }
+            GUIFrameWindowConsent consent = c as GUIFrameWindowConsent;
+            if (consent != null && consent.AcceptButton.transform.parent != consent.ButtonGroup.transform)
+            {
+                // The yes and no answers lie in the button group, which the terms step hides.
+                consent.AcceptButton.transform.SetParent(consent.ButtonGroup.transform, false);
+                consent.RejectButton.transform.SetParent(consent.ButtonGroup.transform, false);
+            }
+            GUIFrameDrawerOfflineNotification offline = c as GUIFrameDrawerOfflineNotification;
+            if (offline != null)
+            {
+                // The detail line's name is its localisation key.
+                offline.DetailDescription.name = "#gui.offline_detail";
+            }
+            AudioManager audio = c as AudioManager;
+            if (audio != null && audio.Music.clip == null)
+            {
+                // The theme music: a blank placeholder clip.
+                audio.Music.clip = new AudioClip { name = "snd_theme", length = 180f };
+            }
             if (c is ProgressBar && c.GetComponentInParent<Slider>() == null)
             {
                 c.gameObject.AddComponent<Slider>();
@@ -244,7 +263,7 @@ public static class GameHost
             if (selectGoods != null && selectGoods.goodAmountSelector.GetComponentInParent<GUIFrameWindowSelectGoods>() != selectGoods)
             {
                 // Its own amount selector, not the one of another window found in the scene.
-                selectGoods.goodAmountSelector = Add("GoodAmountSelector", selectGoods.transform, typeof(GoodAmountSelector)).GetComponent<GoodAmountSelector>();
+                selectGoods.goodAmountSelector = Add("GoodAmountSelector", selectGoods.GetComponentInChildren<CanvasGroup>(true).transform, typeof(GoodAmountSelector)).GetComponent<GoodAmountSelector>();
             }
             GUIFrameWindowBuildingProduction production = c as GUIFrameWindowBuildingProduction;
             if (production != null)
@@ -300,6 +319,23 @@ public static class GameHost
         Opener("CreditsButton", gui.frames.settings.transform, UnityEngine.Object.FindObjectOfType<GUIFrameWindowCredits>().Show);
         Opener("LeaderboardButton", gui.frames.townhallWindow.transform, UnityEngine.Object.FindObjectOfType<GUIFrameWindowLeaderboard>().Show);
         Opener("AchievementsButton", gui.frames.townhallWindow.transform, gui.frames.achievementsWindow.Show);
+        BuildTutorialChapter(gui);
+    }
+
+    // The tutorial's chapter: at level 2 the mayor welcomes the player and tells of production, a tap after each
+    // line; then the dialogue closes and the player opens the build menu.
+    static void BuildTutorialChapter(GUIController gui)
+    {
+        Transform chapter = Add("Chapter Level 2", gui.Tutorial.transform, typeof(TutorialChapterLevel)).transform;
+        chapter.GetComponent<TutorialChapterLevel>().StartOnLevel = 2;
+        foreach (Type step in new[] { typeof(TutorialStepCurrentMayorDialoge), typeof(TutorialStepTap), typeof(TutorialStepNextMayorDialoge), typeof(TutorialStepTap), typeof(TutorialStepNextMayorChapter), typeof(TutorialStepTap) })
+        {
+            Add(step.Name, chapter, step);
+        }
+        TutorialStepToggleFrame close = Add("Close Mayor Dialogue", chapter, typeof(TutorialStepToggleFrame)).GetComponent<TutorialStepToggleFrame>();
+        close.frame = gui.frames.tutorialDialoge;
+        close.show = false;
+        Add("Press Build Menu", chapter, typeof(TutorialStepSelectButton)).GetComponent<TutorialStepSelectButton>().button = gui.buttons.buildMenuButton;
     }
 
     static void Opener(string name, Transform parent, UnityEngine.Events.UnityAction show)
@@ -370,7 +406,8 @@ public static class GameHost
             good.AddComponent<Button>();
             good.AddComponent<StorageGood>();
             good.AddComponent<GUIHoldDownHandler>();
-            Add("Dragger", good.transform, typeof(Image), typeof(ProductionGoodDragger));
+            // A dragged good goes to the front of the window's content.
+            Add("Dragger", good.transform, typeof(Image), typeof(ProductionGoodDragger)).GetComponent<ProductionGoodDragger>().ForegroundAnchor = window.GetComponentInChildren<CanvasGroup>(true).transform;
         }
         // The mayor slot lies below the production slots, so a good dropped on either is told apart.
         window.MayorSlot.transform.localPosition = new Vector3(0, -200, 0);
@@ -405,6 +442,7 @@ public static class GameHost
         Add("TimeManager", master, typeof(TimeManager));
         Add("AnalyticsManager", master, typeof(CyviVel.AnalyticsManager));
         Add("LoadingScreenGUI", null, typeof(LoadingScreenGUI));
+        Add("Splash", null, typeof(SplashController));
         Add("Console", null, typeof(Console));
     }
 

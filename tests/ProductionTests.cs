@@ -419,19 +419,4 @@ public class ProductionTests
         Assert.Equal(-1, Master.LevelManager.XPSumOfNextLvl);
         Assert.Equal(6, Master.Inventory["lvl"]);
     }
-
-    [Fact]
-    public void TheMayorTellsAChaptersLinesInTurn()
-    {
-        Play.ToVillage();
-        MayorController mayor = Master.TutorialController.MayorController;
-        string first = (string)Play.Server.Localisation["tutorial"]["mayor_production_1"];
-        string second = (string)Play.Server.Localisation["tutorial"]["mayor_production_2"];
-
-        mayor.JumpToChapter(1);
-        Assert.True(Frames.tutorialDialoge.IsShown);
-        Assert.Equal(first, Frames.tutorialDialoge.BodyText.text);
-        mayor.NextDialog();
-        Assert.Equal(second, Frames.tutorialDialoge.BodyText.text);
-    }
 }

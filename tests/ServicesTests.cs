@@ -226,6 +226,7 @@ public class ServicesTests
         Play.Server.Unavailable = true;
         GameMaster.Instance.Inventory.ResyncWithServer();
         Play.Until(() => drawer.IsShown);
+        Assert.Equal("The server could not be reached (503 Service Unavailable).", drawer.DetailDescription.text);
 
         Play.Server.Unavailable = false;
         lock (Play.Server.Lock) Play.Account().Inventory["soft"] += 100;
@@ -307,49 +308,40 @@ public class ServicesTests
         Assert.Contains(UnityEngine.Analytics.AnalyticsEvent.Sent, e => e.name == "iap_transaction" && (string)e.data["item_id"] == "hard_pack_small" && (string)e.data["item_type"] == "hard");
     }
 
-    static T Part<T>(string name, Transform parent) where T : Component
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go.AddComponent<T>();
-    }
-
     [Fact]
-    public void TutorialChapterRunsItsStepsOnLevelUp()
+    public void TheMayorsChapterRunsOnLevelUpAndEndsAtTheBuildMenu()
     {
-        Play.Boot();
-        Play.ConfirmTerms();
-        Play.AnswerPush("AcceptButton");
-        Play.Until(() => UnityEngine.Object.FindObjectOfType<TutorialController>() != null);
-        // The chapter as the scene holds it: a level chapter under the tutorial, a button step and a wait step.
-        TutorialController tutorial = UnityEngine.Object.FindObjectOfType<TutorialController>();
-        TutorialChapterLevel chapter = Part<TutorialChapterLevel>("Chapter Level 2", tutorial.transform);
-        chapter.StartOnLevel = 2;
-        TutorialStepSelectButton press = Part<TutorialStepSelectButton>("Press Build Menu", chapter.transform);
-        TutorialStepWait wait = Part<TutorialStepWait>("Wait", chapter.transform);
-        wait.waitTime = 0.1f;
-        Play.Until(() => GameHost.VillagesLoaded == 1, 30);
-        press.button = Gui.buttons.buildMenuButton;
-        Assert.True(tutorial.Started);
-        Assert.NotNull(chapter);
+        Play.ToVillage();
+        TutorialChapterLevel chapter = UnityEngine.Object.FindObjectOfType<TutorialChapterLevel>();
+        Assert.Equal(2, chapter.StartOnLevel);
+        GUIFrameWindowTutorial dialog = Gui.frames.tutorialDialoge;
+        Newtonsoft.Json.Linq.JToken lines = Play.Server.Localisation["tutorial"];
 
         lock (Play.Server.Lock) Play.Account().Inventory["xp"] = 50;
         GameMaster.Instance.Inventory.ResyncWithServer();
-        Play.Until(() => GameMaster.Instance.LevelManager.CurLvl == 2 && !Gui.buttons.friendListButton.interactable);
+        Play.Until(() => GameMaster.Instance.LevelManager.CurLvl == 2 && dialog.IsShown);
+        // the mayor's lines, a tap after each: the welcome chapter, then the production chapter
+        foreach (string line in new[] { "mayor_welcome_1", "mayor_welcome_2", "mayor_production_1" })
+        {
+            Play.Until(() => dialog.BodyText.text == (string)lines[line]);
+            Play.Frames(0.8);
+            Lean.LeanTouch.RaiseFingerTap(new Lean.LeanFinger(0, Vector2.zero));
+        }
+        Play.Until(() => !dialog.IsShown && !Gui.buttons.friendListButton.interactable);
         Assert.True(Gui.buttons.buildMenuButton.interactable);
 
         Assert.True(GameHost.Press("buildMenuButton"));
         Play.Until(() => chapter == null);
-        Assert.True(press == null && wait == null);
         Assert.True(Gui.buttons.friendListButton.interactable);
         Assert.Contains(UnityEngine.Analytics.AnalyticsEvent.Sent, e => e.name == "tutorial_complete");
     }
 
     [Fact]
-    public void WindowsAndButtonsPlayTheirSounds()
+    public void TheThemeMusicPlaysAndWindowsAndButtonsPlayTheirSounds()
     {
         Play.ToVillage();
         AudioManager audio = GameMaster.Instance.AudioManager;
+        Assert.True(audio.Music.isPlaying);
         Assert.True(GameHost.Press("SettingsButton"));
         Assert.Equal("snd_window_popup", audio.Sound.clip.name);
         Gui.frames.settings.soundEnabled.OnPointerClick(null);

@@ -83,7 +83,7 @@ public class SocialTests
         Click(Frames.createJoinGuild.createGuildButton);
         Play.Until(() => Frames.createGuild.IsShown);
         Frames.createGuild.inputField.text = "Riverside";
-        Click(Frames.createGuild.acceptButton);
+        Assert.True(GameHost.Press("acceptButton"));
         Play.Until(() => Frames.guildWindow.IsShown);
 
         GameServer.Guild guild = Play.Server.Guilds[Play.Account().GuildId];

@@ -26,6 +26,9 @@ public class StartupTests
         Assert.Equal("en_GB", PlayerPrefs.GetString("language"));
         string consentText = (string)Play.Server.Localisation["gui"]["settings_consent_gdpr"];
         Assert.Equal(consentText, Play.State.consentWindow.ContentText.text);
+        // the terms are confirmed, not answered yes or no
+        Assert.False(Play.State.consentWindow.AcceptButton.gameObject.activeInHierarchy);
+        Assert.False(Play.State.consentWindow.RejectButton.gameObject.activeInHierarchy);
     }
 
     [Fact]
