@@ -98,7 +98,8 @@ public static class GameHost
         return false;
     }
 
-    // The player presses a shown button by typing its name, e.g. ConfirmButton in the terms consent window.
+    // The player presses a shown button by typing its name, e.g. ConfirmButton in the terms consent window;
+    // an empty line taps the screen (the tutorial's steps go on by a tap).
     public static void Main(string[] args)
     {
         ConcurrentQueue<string> typed = new ConcurrentQueue<string>();
@@ -116,7 +117,10 @@ public static class GameHost
             string name;
             while (typed.TryDequeue(out name))
             {
-                Press(name);
+                if (name.Length == 0)
+                    Lean.LeanTouch.RaiseFingerTap(new Lean.LeanFinger(0, Vector2.zero));
+                else
+                    Press(name);
             }
             Engine.Step();
             Thread.Sleep(16);
