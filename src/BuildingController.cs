@@ -580,7 +580,7 @@ public class BuildingController : MonoBehaviour
             if (GameMaster.Instance.Inventory.CheckGiveRequirements(requirements))
             { // check if we have enough resources
                 // Input goods are spent on the client before the process starts.
-                GameMaster.Instance.Inventory.ExecuteRequirements(requirements);
+                GameMaster.Instance.Inventory.ExecuteRequirements(requirements, true);
 
                 startedProcess = new ProductionProcess(good, ServerData.id);
                 StartProductionProcess(startedProcess);

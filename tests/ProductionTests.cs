@@ -74,6 +74,21 @@ public class ProductionTests
     }
 
     [Fact]
+    public void StartingAProductionSpendsItsInputGoods()
+    {
+        GameServer.Account account = ToVillageAtLevel2(a => a.Buildings.Add(new GameServer.Building { id = 8002, asset_id = "mill", grid_pos_x = 8, grid_pos_z = 2 }));
+        Building("mill").Tapped();
+        int wheat = Master.Inventory["wheat"];
+
+        DragGood("flour", ProductionWindow.ProductionSlots[0]);
+
+        // flour takes 2 wheat, on the client as on the server
+        Assert.Equal(wheat - 2, Master.Inventory["wheat"]);
+        Play.Until(() => account.Processes.Any(p => p.asset_id == "flour"));
+        Assert.Equal(wheat - 2, account["wheat"]);
+    }
+
+    [Fact]
     public void TappingAFinishedBuildingCollectsItsGoods()
     {
         BuildingController farm = OpenFarm();
