@@ -67,8 +67,7 @@ public class ScrollListEntry : MonoBehaviour
     {
         // Full guilds, where member_count reaches members_counter, get a non-clickable join
         // button, e.g. 20/20.
-        if (data.member_count >= data.members_counter)
-            InteractButton.interactable = false;
+        InteractButton.interactable = data.member_count < data.members_counter;
 
         MainText.text = data.name;
         SecondaryText.text = data.level.ToString("N0");

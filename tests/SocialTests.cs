@@ -115,7 +115,7 @@ public class SocialTests
     }
 
     [Fact]
-    public void AFullGuildCannotBeJoined()
+    public void AFullGuildCannotBeJoinedUntilRoomFrees()
     {
         Play.ToVillage();
         Hilltop.Capacity = 2;
@@ -123,6 +123,11 @@ public class SocialTests
         ScrollListEntry row = Row(Frames.joinGuild, "Hilltop");
         Assert.Equal("2/2", row.TertiaryText.text);
         Assert.False(row.InteractButton.interactable);
+
+        Hilltop.Capacity = 3;
+        Frames.joinGuild.Show();
+        Play.Until(() => Row(Frames.joinGuild, "Hilltop").TertiaryText.text == "2/3");
+        Assert.True(Row(Frames.joinGuild, "Hilltop").InteractButton.interactable);
     }
 
     [Fact]
