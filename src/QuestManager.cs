@@ -129,13 +129,14 @@ public class QuestManager : MonoBehaviour
 
     /// <summary>
     /// Adds a quest and, when it has an ending time earlier than every one tracked so far, moves
-    /// the single reset timer to it.
+    /// the single reset timer to it. A seasonal quest's end is left to its own timer, which fetches
+    /// it failed for the final window.
     /// </summary>
     public void AddQuest(QuestController quest)
     {
         if (!currentQuests.ContainsKey(quest.ServerData.id))
         {
-            if (!string.IsNullOrEmpty(quest.ServerData.ending_at))
+            if (!string.IsNullOrEmpty(quest.ServerData.ending_at) && quest.category != QuestCategory.seasonal_quest)
             {
                 DateTime endingAt = DateTime.Parse(quest.ServerData.ending_at);
                 if (endingAt < nextTimeToReset)
@@ -179,7 +180,7 @@ public class QuestManager : MonoBehaviour
         nextTimeToReset = DateTime.MaxValue;
         foreach (QuestController quest in currentQuests.Values)
         {
-            if (string.IsNullOrEmpty(quest.ServerData.ending_at))
+            if (string.IsNullOrEmpty(quest.ServerData.ending_at) || quest.category == QuestCategory.seasonal_quest)
             {
                 continue;
             }

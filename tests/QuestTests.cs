@@ -328,20 +328,24 @@ public class QuestTests
         Play.ToVillage();
         GameServer.Account account = Play.Account();
         SeasonalSquareAfterRestart(account, 10);
-        int id = Quests.CurrentSeasonalQuest.ServerData.id;
         int soft = account["soft"];
-        // the first stage is done and the season is over
+        // the first stage is done and the season ends while the game runs
         lock (Play.Server.Lock)
         {
             JObject quest = ServerQuest("seasonal_harvest");
             quest["current_stage"] = 2;
-            quest["ending_at"] = GameServer.Server.Time(GameServer.Server.Now.AddSeconds(-1));
+            quest["ending_at"] = GameServer.Server.Time(GameServer.Server.Now.AddSeconds(3));
         }
+        Singleton<SceneLoadingManager>.Instance.RestartGame();
+        Play.Until(() => GameHost.VillagesLoaded == 3 && Quests.CurrentSeasonalQuest != null, 30);
+        int id = Quests.CurrentSeasonalQuest.ServerData.id;
 
-        Quests.FetchNewQuests();
         GUIFrameWindowSeasonalQuestFinal final = Gui.frames.seasonalQuestFinal;
         Play.Until(() => final.IsShown);
         Assert.True(final.contentPanelRewards.gameObject.activeSelf);
+        // the season's end is fetched once: a second fetch would show the window again, claiming
+        Play.Frames(2);
+        Assert.Equal(0, account["bread"]);
         final.acceptButton.onClick.Invoke();
 
         Play.Until(() => Quests.CurrentSeasonalQuest.ServerData.id != id);
