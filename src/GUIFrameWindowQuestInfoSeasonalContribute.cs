@@ -287,9 +287,14 @@ public class GUIFrameWindowQuestInfoSeasonalContribute : GUIFrameWindowQuestInfo
     private void UpdateContributeSlider(int contributed)
     {
         string reference = curQuest.ServerData.actions["GIVE"][0].reference;
-        // The total only grows while the server reports IS above zero.
-        if (curQuest.ServerData.actions["IS"][0].amount > 0)
-            m_TotalContributed[reference] += contributed;
+        // A reply that moved the quest to its next stage (IS back at zero) rebuilds the window for
+        // that stage, as a new seasonal quest does.
+        if (curQuest.ServerData.actions["IS"][0].amount == 0)
+        {
+            UpdateQuestDisplay(curQuest);
+            return;
+        }
+        m_TotalContributed[reference] += contributed;
 		if(curQuest.ServerData.info != "endless")
         	goodAmountSelector.MaxGoodAmount = m_TargetContributed[reference] - m_TotalContributed[reference];
         for (int i = 0; i < allStaticContributeSteps.Count; i++)

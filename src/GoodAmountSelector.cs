@@ -88,12 +88,11 @@ public class GoodAmountSelector : MonoBehaviour
             SelectedGoodIcon.sprite = GameMaster.Instance.AssetBundleManager.GetResourceForAssetID<Sprite>("spr_" + SelectedGood.asset_id);
             SelectedGoodIcon.enabled = true;
 
-            // Clamps against the previous good's maximum first; MaxGoodAmount then sets the new
-            // bound.
-            CurrentGoodAmount = MinGoodAmount = startMinAmount;
             // Indexes the inventory directly, unlike the MaxGoodAmount setter's check for a
             // missing key.
             MaxGoodAmount = GameMaster.Instance.Inventory[SelectedGood.asset_id];
+            // Clamped against the new good's maximum, so it starts at the minimum while any is held.
+            CurrentGoodAmount = MinGoodAmount = startMinAmount;
             MinusButton.interactable = false;
         }
     }

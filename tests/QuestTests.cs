@@ -298,6 +298,7 @@ public class QuestTests
     {
         Play.ToVillage();
         GameServer.Account account = Play.Account();
+        lock (Play.Server.Lock) Play.Server.Add(account, "flour", -account["flour"]);
         BuildingController square = SeasonalSquareAfterRestart(account, 30);
         GUIFrameWindowQuestInfoSeasonalContribute window = Gui.frames.questInfoSeasonalContribute;
 
@@ -320,6 +321,25 @@ public class QuestTests
         Play.Until(() => selector.acceptButton.interactable);
         // one stage of three, half given
         Assert.InRange(window.contributeMeter.value, 0.15f, 1f / 6f + 0.001f);
+
+        // the rest completes the stage: the window goes on to the next, flour, none of it held
+        for (int i = 0; i < 4; i++)
+        {
+            selector.PlusButton.onClick.Invoke();
+        }
+        selector.acceptButton.onClick.Invoke();
+        Play.Until(() => window.contributeSliderHandleLabel.text == "0 / 10");
+        Assert.Equal(2, (int)ServerQuest("seasonal_harvest")["current_stage"]);
+        Assert.Equal("flour", selector.SelectedGood.asset_id);
+        Assert.False(selector.acceptButton.interactable);
+        // with flour held, the window opened again offers one to give
+        lock (Play.Server.Lock) Play.Server.Add(account, "flour", 3);
+        GameMaster.Instance.Inventory.ResyncWithServer();
+        Play.Until(() => GameMaster.Instance.Inventory["flour"] == 3);
+        Gui.HideCurrentFrame();
+        square.Tapped();
+        Play.Until(() => window.contributeSliderHandleLabel.text == "0 / 10" && selector.acceptButton.interactable);
+        Assert.Equal(1, selector.CurrentGoodAmount);
     }
 
     [Fact]
