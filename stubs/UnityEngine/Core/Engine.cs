@@ -321,6 +321,8 @@ namespace UnityEngine
             if (go != null)
             {
                 var tree = Tree(go);
+                // As Unity does, the whole tree is disabled before any of its components is destroyed.
+                foreach (GameObject g in tree) foreach (Component c in g.components.ToArray()) if (c is MonoBehaviour) Sleep((MonoBehaviour)c);
                 foreach (GameObject g in tree) foreach (Component c in g.components.ToArray()) Retire(c);
                 if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
                 else if (go.sceneData != null) go.sceneData.roots.Remove(go);
