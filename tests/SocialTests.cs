@@ -207,7 +207,11 @@ public class SocialTests
         InHilltop("active", true);
         OpenGuild();
         PlayerContextPanel panel = Frames.guildWindow.guildMembersDrawer.MemberInfo;
-        Click(Member("Ben").buttonComponent);
+        // shown, closed by a second tap and shown again
+        for (int i = 0; i < 3; i++)
+        {
+            Click(Member("Ben").buttonComponent);
+        }
         Click(panel.PromoteButton);
         Play.Until(() => Frames.guildWindow.GuildData.member_list.First(m => m.username == "Ben").is_admin);
         Assert.True(Player("Ben").IsAdmin);

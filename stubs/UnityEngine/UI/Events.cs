@@ -14,7 +14,7 @@ namespace UnityEngine.Events
     {
         protected readonly List<TAction> listeners = new List<TAction>();
         public void AddListener(TAction call) { listeners.Add(call); }
-        public void RemoveListener(TAction call) { listeners.Remove(call); }
+        public void RemoveListener(TAction call) { listeners.RemoveAll(l => l.Equals(call)); }
         public void RemoveAllListeners() { listeners.Clear(); }
         protected TAction[] Snapshot() { return listeners.ToArray(); }
     }
