@@ -372,8 +372,10 @@ public class ProductionTests
         Assert.Equal(2, villagers.Count);
         VillagerController villager = villagers[0];
         Vector3 position = villager.transform.position;
-        villager.GetComponent<ColliderHolddownHandler>().OnTap(position);
-        villager.GetComponent<ColliderHolddownHandler>().OnTapUp(position);
+        Vector3 screen = CachedSingleton<CameraController>.Instance.cam.WorldToScreenPoint(villager.GetComponent<Collider>().bounds.center);
+        Lean.LeanFinger finger = new Lean.LeanFinger(0, new Vector2(screen.x, screen.y));
+        Lean.LeanTouch.RaiseFingerDown(finger);
+        Lean.LeanTouch.RaiseFingerUp(finger);
 
         Assert.Equal(VillagerController.State.GREET, villager.currentState);
         Play.Until(() => greeted != null);

@@ -54,8 +54,10 @@ namespace UnityEngine
             foreach (Collider c in Active(layerMask))
             {
                 float distance;
-                if (c.bounds.IntersectRay(ray, out distance) && distance <= maxDistance)
-                    hits.Add(new RaycastHit { collider = c, distance = distance, point = ray.GetPoint(distance), normal = -ray.direction });
+                Bounds box = c.bounds;
+                // The point is kept on the box, which rounding could leave just outside it.
+                if (box.IntersectRay(ray, out distance) && distance <= maxDistance)
+                    hits.Add(new RaycastHit { collider = c, distance = distance, point = Vector3.Min(Vector3.Max(ray.GetPoint(distance), box.min), box.max), normal = -ray.direction });
             }
             return hits.ToArray();
         }
