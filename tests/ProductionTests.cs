@@ -190,6 +190,9 @@ public class ProductionTests
         Play.ToVillage();
         GameServer.Account account = Play.Account();
         int soft = Master.Inventory["soft"];
+        // a picked flower is held too
+        lock (Play.Server.Lock) Play.Server.Add(account, "flower", 1);
+        Master.Inventory["flower"] = 1;
         Building("storage").Tapped();
         Assert.True(Frames.storageWindow.IsShown);
         Assert.Equal(Master.Inventory.StorageCount + "/" + Master.Inventory["capacity"], Frames.storageWindow.CapacityText.text);
@@ -197,6 +200,7 @@ public class ProductionTests
         Frames.storageWindow.SalvageButton.onClick.Invoke();
         GUIFrameWindowSelectGoods salvage = Frames.selectItemsWindow;
         Assert.True(salvage.IsShown);
+        Assert.Contains(salvage.ItemsContent.GetComponentsInChildren<StorageGood>(), g => g.GoodData.asset_id == "flower");
         StorageGood flour = salvage.ItemsContent.GetComponentsInChildren<StorageGood>().First(g => g.GoodData.asset_id == "flour");
         flour.buttonComponent.onClick.Invoke();
         salvage.goodAmountSelector.PlusButton.onClick.Invoke();
