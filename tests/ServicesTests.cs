@@ -135,7 +135,7 @@ public class ServicesTests
         Play.State.loginWindow.MailInput.text = "mayor@example.com";
         Play.State.loginWindow.PasswordInput.text = "wrong";
         Assert.True(GameHost.Press("AcceptButton"));
-        Play.Until(() => Play.State.loginWindow.errorText.text != "");
+        Play.Until(() => Play.State.loginWindow.errorText.text == (string)Play.Server.Localisation["errors"]["invalid_credentials"]);
         Assert.True(Play.State.loginWindow.IsShown);
         Assert.Equal("", PlayerPrefs.GetString("auth_token"));
 

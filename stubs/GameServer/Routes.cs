@@ -125,16 +125,18 @@ namespace GameServer
                         return UserConfig(r, a);
                     } },
                 { "accounts/login", r => UserConfig(r, r.Acc) },
+                // Refused logins and claims are answered as the client reads them: status false with
+                // the errors, in a successful HTTP reply.
                 { "accounts/login/email", r =>
                     {
                         Account a = Accounts.Values.FirstOrDefault(x => x.Email != null && x.Email == r.Str("email") && x.Password == r.Str("password"));
-                        if (a == null) throw new Refused("invalid_credentials");
+                        if (a == null) throw new Refused("invalid_credentials", 200);
                         return UserConfig(r, a);
                     } },
                 { "accounts/claim/email", r =>
                     {
                         string email = r.Str("email");
-                        if (Accounts.Values.Any(x => x != r.Acc && x.Email == email)) throw new Refused("email_taken");
+                        if (Accounts.Values.Any(x => x != r.Acc && x.Email == email)) throw new Refused("email_taken", 200);
                         r.Acc.Email = email;
                         r.Acc.Password = r.Str("password");
                         return UserConfig(r, r.Acc);
@@ -153,7 +155,7 @@ namespace GameServer
                 { "accounts/claim/facebook", r =>
                     {
                         string fb = r.Str("user_id");
-                        if (Accounts.Values.Any(x => x != r.Acc && x.FacebookId == fb)) throw new Refused("facebook_taken");
+                        if (Accounts.Values.Any(x => x != r.Acc && x.FacebookId == fb)) throw new Refused("facebook_taken", 200);
                         r.Acc.FacebookId = fb;
                         return UserConfig(r, r.Acc);
                     } },
