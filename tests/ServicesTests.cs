@@ -71,13 +71,14 @@ public class ServicesTests
         Play.ToVillage();
         GUIFrameWindowSettings settings = Gui.frames.settings;
         settings.Show();
-        Play.Server.Localisation["gui"]["empty_fail"] = "Bitte ausfüllen";
+        // the languages the server holds, each with its own texts
+        Assert.Equal(new[] { "en_GB", "de_DE" }, GameMaster.Instance.LocaManager.LanguageKeys);
         CultureInfo culture = Thread.CurrentThread.CurrentCulture;
         try
         {
             settings.languageDropdown.value = GameMaster.Instance.LocaManager.LanguageKeys.IndexOf("de_DE");
             Play.Until(() => GameMaster.Instance.LocaManager.CurrentLanguage == "de_DE");
-            Assert.Equal("Bitte ausfüllen", GameMaster.Instance.LocaManager.GetLocalisedString("gui", "empty_fail"));
+            Assert.Equal("Bitte fülle jedes Feld aus.", GameMaster.Instance.LocaManager.GetLocalisedString("gui", "empty_fail"));
             Assert.Equal("Deutsch", settings.languageDropdown.captionText.text);
             Assert.Equal("de_DE", PlayerPrefs.GetString("language"));
         }

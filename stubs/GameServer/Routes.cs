@@ -110,7 +110,8 @@ namespace GameServer
             {
                 // start-up
                 { "serverstatus", r => Obj("api_version", Obj("min", ApiVersionMin)) },
-                { "localisation/*", r => Obj("localisation", Localisation) },
+                // a language the server does not hold gets en_GB's texts
+                { "localisation/*", r => Obj("localisation", Localisations.ContainsKey(r.Args[0]) ? Localisations[r.Args[0]] : Localisation) },
                 { "balancing/all", r => Balancing },
                 { "cdn/assets/platform/*", r => new JArray(new JObject { ["url"] = "cdn/bundles/main", ["version"] = 1, ["hash"] = "" }) },
                 { "cdn/bundles/*", r => new JObject() },

@@ -107,6 +107,8 @@ namespace GameServer
         public readonly Dictionary<int, Account> Accounts = new Dictionary<int, Account>();
         public readonly Dictionary<int, Guild> Guilds = new Dictionary<int, Guild>();
         public JObject Balancing, Localisation, StartState, QuestData, Lotteries;
+        /// <summary>The localisation of each language held, by its key; Localisation is en_GB's.</summary>
+        public readonly Dictionary<string, JObject> Localisations = new Dictionary<string, JObject>();
         public JArray DailyRewards, Achievements;
         public string ApiVersionMin = "1.0";
         public TimeSpan AdCooldown = TimeSpan.FromSeconds(30);
@@ -142,7 +144,9 @@ namespace GameServer
             string dir = Path.Combine(AppContext.BaseDirectory, "Data");
             Func<string, JToken> read = f => JToken.Parse(File.ReadAllText(Path.Combine(dir, f)));
             Balancing = (JObject)read("balancing.json");
-            Localisation = (JObject)read("localisation_en_GB.json");
+            foreach (string file in Directory.GetFiles(dir, "localisation_*.json"))
+                Localisations[Path.GetFileNameWithoutExtension(file).Substring("localisation_".Length)] = (JObject)read(file);
+            Localisation = Localisations["en_GB"];
             StartState = (JObject)read("start.json");
             QuestData = (JObject)read("quests.json");
             Lotteries = (JObject)read("lotteries.json");
