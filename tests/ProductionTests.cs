@@ -74,6 +74,21 @@ public class ProductionTests
     }
 
     [Fact]
+    public void StartingAProductionSpendsItsInputGoods()
+    {
+        GameServer.Account account = ToVillageAtLevel2(a => a.Buildings.Add(new GameServer.Building { id = 8002, asset_id = "mill", grid_pos_x = 8, grid_pos_z = 2 }));
+        Building("mill").Tapped();
+        int wheat = Master.Inventory["wheat"];
+
+        DragGood("flour", ProductionWindow.ProductionSlots[0]);
+
+        // flour takes 2 wheat, on the client as on the server
+        Assert.Equal(wheat - 2, Master.Inventory["wheat"]);
+        Play.Until(() => account.Processes.Any(p => p.asset_id == "flour"));
+        Assert.Equal(wheat - 2, account["wheat"]);
+    }
+
+    [Fact]
     public void TappingAFinishedBuildingCollectsItsGoods()
     {
         BuildingController farm = OpenFarm();
@@ -175,6 +190,9 @@ public class ProductionTests
         Play.ToVillage();
         GameServer.Account account = Play.Account();
         int soft = Master.Inventory["soft"];
+        // a picked flower is held too
+        lock (Play.Server.Lock) Play.Server.Add(account, "flower", 1);
+        Master.Inventory["flower"] = 1;
         Building("storage").Tapped();
         Assert.True(Frames.storageWindow.IsShown);
         Assert.Equal(Master.Inventory.StorageCount + "/" + Master.Inventory["capacity"], Frames.storageWindow.CapacityText.text);
@@ -182,6 +200,7 @@ public class ProductionTests
         Frames.storageWindow.SalvageButton.onClick.Invoke();
         GUIFrameWindowSelectGoods salvage = Frames.selectItemsWindow;
         Assert.True(salvage.IsShown);
+        Assert.Contains(salvage.ItemsContent.GetComponentsInChildren<StorageGood>(), g => g.GoodData.asset_id == "flower");
         StorageGood flour = salvage.ItemsContent.GetComponentsInChildren<StorageGood>().First(g => g.GoodData.asset_id == "flour");
         flour.buttonComponent.onClick.Invoke();
         salvage.goodAmountSelector.PlusButton.onClick.Invoke();
@@ -379,8 +398,10 @@ public class ProductionTests
         Assert.Equal(2, villagers.Count);
         VillagerController villager = villagers[0];
         Vector3 position = villager.transform.position;
-        villager.GetComponent<ColliderHolddownHandler>().OnTap(position);
-        villager.GetComponent<ColliderHolddownHandler>().OnTapUp(position);
+        Vector3 screen = CachedSingleton<CameraController>.Instance.cam.WorldToScreenPoint(villager.GetComponent<Collider>().bounds.center);
+        Lean.LeanFinger finger = new Lean.LeanFinger(0, new Vector2(screen.x, screen.y));
+        Lean.LeanTouch.RaiseFingerDown(finger);
+        Lean.LeanTouch.RaiseFingerUp(finger);
 
         Assert.Equal(VillagerController.State.GREET, villager.currentState);
         Play.Until(() => greeted != null);

@@ -299,6 +299,7 @@ public class QuestTests
     {
         Play.ToVillage();
         GameServer.Account account = Play.Account();
+        lock (Play.Server.Lock) Play.Server.Add(account, "flour", -account["flour"]);
         BuildingController square = SeasonalSquareAfterRestart(account, 30);
         GUIFrameWindowQuestInfoSeasonalContribute window = Gui.frames.questInfoSeasonalContribute;
 
@@ -321,6 +322,25 @@ public class QuestTests
         Play.Until(() => selector.acceptButton.interactable);
         // one stage of three, half given
         Assert.InRange(window.contributeMeter.value, 0.15f, 1f / 6f + 0.001f);
+
+        // the rest completes the stage: the window goes on to the next, flour, none of it held
+        for (int i = 0; i < 4; i++)
+        {
+            selector.PlusButton.onClick.Invoke();
+        }
+        selector.acceptButton.onClick.Invoke();
+        Play.Until(() => window.contributeSliderHandleLabel.text == "0 / 10");
+        Assert.Equal(2, (int)ServerQuest("seasonal_harvest")["current_stage"]);
+        Assert.Equal("flour", selector.SelectedGood.asset_id);
+        Assert.False(selector.acceptButton.interactable);
+        // with flour held, the window opened again offers one to give
+        lock (Play.Server.Lock) Play.Server.Add(account, "flour", 3);
+        GameMaster.Instance.Inventory.ResyncWithServer();
+        Play.Until(() => GameMaster.Instance.Inventory["flour"] == 3);
+        Gui.HideCurrentFrame();
+        square.Tapped();
+        Play.Until(() => window.contributeSliderHandleLabel.text == "0 / 10" && selector.acceptButton.interactable);
+        Assert.Equal(1, selector.CurrentGoodAmount);
     }
 
     [Fact]
@@ -329,20 +349,24 @@ public class QuestTests
         Play.ToVillage();
         GameServer.Account account = Play.Account();
         SeasonalSquareAfterRestart(account, 10);
-        int id = Quests.CurrentSeasonalQuest.ServerData.id;
         int soft = account["soft"];
-        // the first stage is done and the season is over
+        // the first stage is done and the season ends while the game runs
         lock (Play.Server.Lock)
         {
             JObject quest = ServerQuest("seasonal_harvest");
             quest["current_stage"] = 2;
-            quest["ending_at"] = GameServer.Server.Time(GameServer.Server.Now.AddSeconds(-1));
+            quest["ending_at"] = GameServer.Server.Time(GameServer.Server.Now.AddSeconds(3));
         }
+        Singleton<SceneLoadingManager>.Instance.RestartGame();
+        Play.Until(() => GameHost.VillagesLoaded == 3 && Quests.CurrentSeasonalQuest != null, 30);
+        int id = Quests.CurrentSeasonalQuest.ServerData.id;
 
-        Quests.FetchNewQuests();
         GUIFrameWindowSeasonalQuestFinal final = Gui.frames.seasonalQuestFinal;
         Play.Until(() => final.IsShown);
         Assert.True(final.contentPanelRewards.gameObject.activeSelf);
+        // the season's end is fetched once: a second fetch would show the window again, claiming
+        Play.Frames(2);
+        Assert.Equal(0, account["bread"]);
         final.acceptButton.onClick.Invoke();
 
         Play.Until(() => Quests.CurrentSeasonalQuest.ServerData.id != id);

@@ -71,13 +71,14 @@ public class ServicesTests
         Play.ToVillage();
         GUIFrameWindowSettings settings = Gui.frames.settings;
         Assert.True(GameHost.Press("SettingsButton"));
-        Play.Server.Localisation["gui"]["empty_fail"] = "Bitte ausfüllen";
+        // the languages the server holds, each with its own texts
+        Assert.Equal(new[] { "en_GB", "de_DE" }, GameMaster.Instance.LocaManager.LanguageKeys);
         CultureInfo culture = Thread.CurrentThread.CurrentCulture;
         try
         {
             settings.languageDropdown.value = GameMaster.Instance.LocaManager.LanguageKeys.IndexOf("de_DE");
             Play.Until(() => GameMaster.Instance.LocaManager.CurrentLanguage == "de_DE");
-            Assert.Equal("Bitte ausfüllen", GameMaster.Instance.LocaManager.GetLocalisedString("gui", "empty_fail"));
+            Assert.Equal("Bitte fülle jedes Feld aus.", GameMaster.Instance.LocaManager.GetLocalisedString("gui", "empty_fail"));
             Assert.Equal("Deutsch", settings.languageDropdown.captionText.text);
             Assert.Equal("de_DE", PlayerPrefs.GetString("language"));
         }
@@ -135,7 +136,7 @@ public class ServicesTests
         Play.State.loginWindow.MailInput.text = "mayor@example.com";
         Play.State.loginWindow.PasswordInput.text = "wrong";
         Assert.True(GameHost.Press("AcceptButton"));
-        Play.Until(() => Play.State.loginWindow.errorText.text != "");
+        Play.Until(() => Play.State.loginWindow.errorText.text == (string)Play.Server.Localisation["errors"]["invalid_credentials"]);
         Assert.True(Play.State.loginWindow.IsShown);
         Assert.Equal("", PlayerPrefs.GetString("auth_token"));
 

@@ -39,6 +39,14 @@ public class SocialTests
         Play.Until(() => Frames.guildWindow.IsShown);
     }
 
+    /// <summary>The list of guilds, as a player without a guild opens it.</summary>
+    static void OpenGuildList()
+    {
+        Play.PressGuildButton();
+        Play.Until(() => Frames.createJoinGuild.IsShown);
+        Click(Frames.createJoinGuild.joinGuildButton);
+    }
+
     static GuildHomePanel Home { get { return Frames.guildWindow.GetComponentInChildren<GuildHomePanel>(true); } }
 
     static ScrollListEntry Find(Component list, string text)
@@ -99,9 +107,7 @@ public class SocialTests
     public void JoiningAGuildFromTheListOpensIt()
     {
         Play.ToVillage();
-        Play.PressGuildButton();
-        Play.Until(() => Frames.createJoinGuild.IsShown);
-        Click(Frames.createJoinGuild.joinGuildButton);
+        OpenGuildList();
         ScrollListEntry row = Row(Frames.joinGuild, "Hilltop");
         Assert.Equal("2/20", row.TertiaryText.text);
         Click(row.InteractButton);
@@ -115,14 +121,19 @@ public class SocialTests
     }
 
     [Fact]
-    public void AFullGuildCannotBeJoined()
+    public void AFullGuildCannotBeJoinedUntilRoomFrees()
     {
         Play.ToVillage();
         Hilltop.Capacity = 2;
-        Frames.joinGuild.Show();
+        OpenGuildList();
         ScrollListEntry row = Row(Frames.joinGuild, "Hilltop");
         Assert.Equal("2/2", row.TertiaryText.text);
         Assert.False(row.InteractButton.interactable);
+
+        Hilltop.Capacity = 3;
+        OpenGuildList();
+        Play.Until(() => Row(Frames.joinGuild, "Hilltop").TertiaryText.text == "2/3");
+        Assert.True(Row(Frames.joinGuild, "Hilltop").InteractButton.interactable);
     }
 
     [Fact]
@@ -202,7 +213,11 @@ public class SocialTests
         InHilltop("active", true);
         OpenGuild();
         PlayerContextPanel panel = Frames.guildWindow.guildMembersDrawer.MemberInfo;
-        Click(Member("Ben").buttonComponent);
+        // shown, closed by a second tap and shown again
+        for (int i = 0; i < 3; i++)
+        {
+            Click(Member("Ben").buttonComponent);
+        }
         Click(panel.PromoteButton);
         Play.Until(() => Frames.guildWindow.GuildData.member_list.First(m => m.username == "Ben").is_admin);
         Assert.True(Player("Ben").IsAdmin);

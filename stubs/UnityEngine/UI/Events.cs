@@ -16,7 +16,7 @@ namespace UnityEngine.Events
         // The calls a scene sets (added while it is built): Instantiate keeps them, bound to the copy's own objects.
         [SerializeField] List<TAction> persistentCalls = new List<TAction>();
         public void AddListener(TAction call) { (Engine.Building ? persistentCalls : listeners).Add(call); }
-        public void RemoveListener(TAction call) { listeners.Remove(call); }
+        public void RemoveListener(TAction call) { listeners.RemoveAll(l => l.Equals(call)); }
         public void RemoveAllListeners() { listeners.Clear(); }
         protected TAction[] Snapshot() { var all = new List<TAction>(persistentCalls); all.AddRange(listeners); return all.ToArray(); }
     }
