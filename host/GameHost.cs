@@ -236,9 +236,15 @@ public static class GameHost
             GUIFrameWindowLeaderboard leaderboard = c as GUIFrameWindowLeaderboard;
             if (leaderboard != null && leaderboard.SortCoinsButton.animator == null)
             {
-                foreach (Toggle sort in new[] { leaderboard.SortCoinsButton, leaderboard.SortXPButton, leaderboard.SortAchievementButton })
+                Toggle[] sorts = { leaderboard.SortCoinsButton, leaderboard.SortXPButton, leaderboard.SortAchievementButton };
+                foreach (Toggle sort in sorts)
                 {
                     sort.gameObject.AddComponent<Animator>();
+                }
+                ToggleGroup sorting = leaderboard.SortCoinsButton.transform.parent.gameObject.AddComponent<ToggleGroup>();
+                foreach (Toggle sort in sorts)
+                {
+                    sort.group = sorting;
                 }
             }
             Console console = c as Console;
@@ -433,6 +439,7 @@ public static class GameHost
         ServerEnvironmentData production = ScriptableObject.CreateInstance<ServerEnvironmentData>();
         production.title = "Production";
         production.serverURI = serverUri;
+        production.firebaseShareURI = "https://example.com/village/invite";
         Add("ServerController", master, typeof(ServerController)).GetComponent<ServerController>().serverEnvironmentProduction = production;
         Add("LevelManager", master, typeof(LevelManager));
         Add("GameStateManager", master, typeof(GameStateManager));

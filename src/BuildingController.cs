@@ -426,7 +426,7 @@ public class BuildingController : MonoBehaviour
             {
                 CyviVel.AnalyticsManager.HARDCURRENCYTRANSACTIONCONTEXT context = IsObstacle() ? CyviVel.AnalyticsManager.HARDCURRENCYTRANSACTIONCONTEXT.HardForMissingSoftDeconstructObstacle : CyviVel.AnalyticsManager.HARDCURRENCYTRANSACTIONCONTEXT.HardForMissingSoftDeconstructBuilding;
                 Messenger.Broadcast<int, CyviVel.AnalyticsManager.HARDCURRENCYTRANSACTIONCONTEXT, string>("hardCurrencySpent",
-                    payment.giveRequirements[0].amount, context, ServerData.asset_id);
+                    amount, context, ServerData.asset_id);
             };
             payment.Execute();
         }
@@ -482,7 +482,7 @@ public class BuildingController : MonoBehaviour
                 context = CyviVel.AnalyticsManager.HARDCURRENCYTRANSACTIONCONTEXT.HardForMissingSoftConstruction;
             }
 
-            Messenger.Broadcast<int, CyviVel.AnalyticsManager.HARDCURRENCYTRANSACTIONCONTEXT, string>("hardCurrencySpent", payment.giveRequirements[0].amount, context, ServerData.asset_id);
+            Messenger.Broadcast<int, CyviVel.AnalyticsManager.HARDCURRENCYTRANSACTIONCONTEXT, string>("hardCurrencySpent", amount, context, ServerData.asset_id);
         };
 
         payment.Execute();

@@ -32,9 +32,10 @@ public class GUIFrameDrawerGuildMembers : GUIFrame
 		MemberInfo.Hide ();
 		var openMembers = new List<GuildMemberData>();
 
-		//only include users that have accepted the invite
+		//only include users that have accepted the invite, and for an admin the join requests
+		bool isAdmin = Singleton<GUIController>.Instance.frames.guildWindow.OwnMemberData.is_admin;
 		foreach(var m in memberData ?? new GuildMemberData[0]){
-			if(m.status == "active"){
+			if(m.status == "active" || (isAdmin && m.status == "pending")){
 				openMembers.Add(m);
 			}
 		}
@@ -68,8 +69,11 @@ public class GUIFrameDrawerGuildMembers : GUIFrame
 
 		memberItem.buttonComponent.onClick.RemoveAllListeners ();
 
+		if (memberData.status == "pending") {
+			memberItem.buttonComponent.onClick.AddListener (() => GuildInteractions.ShowJoinRequestDialog (memberData));
+		}
 		// Reference comparison: only the exact OwnMemberData instance counts as self.
-		if (memberData != Singleton<GUIController>.Instance.frames.guildWindow.OwnMemberData){ // don't send request on self
+		else if (memberData != Singleton<GUIController>.Instance.frames.guildWindow.OwnMemberData){ // don't send request on self
 			memberItem.buttonComponent.onClick.AddListener (delegate() {
 				MemberInfo.Show(memberData, memberItem.transform as RectTransform);
 			});

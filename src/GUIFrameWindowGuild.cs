@@ -116,6 +116,14 @@ public class GUIFrameWindowGuild : GUIFrameWindow
 					}
 				);
 				break;
+			case "pending":
+				GuildInteractions.LoadGuildData(GuildInteractions.ShowPendingDialog, (ServerResponse a) =>
+					{
+						Debug.LogError("Guild request was not successful even though guild status is pending.");
+						Singleton<GUIController>.Instance.frames.createJoinGuild.Show();
+					}
+				);
+				break;
 			case "none":
 				Singleton<GUIController>.Instance.frames.createJoinGuild.Show();
 				break;

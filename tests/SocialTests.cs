@@ -264,11 +264,22 @@ public class SocialTests
         carl.GuildStatus = "pending";
         InHilltop("active", true);
         OpenGuild();
-        GuildMemberData request = Frames.guildWindow.GuildData.member_list.First(m => m.status == "pending");
-        GuildInteractions.ShowJoinRequestDialog(request);
-        Play.Until(() => Frames.confirmationDialoge.IsShown);
+        Click(Member(carl.Username).buttonComponent);
+        Assert.True(Frames.confirmationDialoge.IsShown);
         Click(Frames.confirmationDialoge.YesButton);
         Play.Until(() => carl.GuildStatus == "active");
+    }
+
+    [Fact]
+    public void APendingPlayerSeesTheRequestAndMayWithdrawIt()
+    {
+        Play.ToVillage();
+        InHilltop("pending");
+        Play.PressGuildButton();
+        Play.Until(() => Frames.confirmationDialoge.IsShown);
+        Assert.Equal("Your request to Hilltop is pending.", Frames.confirmationDialoge.BodyText.text);
+        Click(Frames.confirmationDialoge.YesButton);
+        Play.Until(() => Play.Account().GuildStatus == "none");
     }
 
     [Fact]
@@ -305,7 +316,7 @@ public class SocialTests
 
         Click(Frames.friendsMenu.InviteFriendButton);
         Assert.Equal("Come and build a village with me!", Sharing.LastShared.Text);
-        Assert.Equal(GameMaster.Instance.ServerController.currentEnvironment.firebaseShareURI, Sharing.LastShared.URL);
+        Assert.Equal("https://example.com/village/invite", Sharing.LastShared.URL);
     }
 
     [Fact]
@@ -354,9 +365,13 @@ public class SocialTests
         board.Scroll.verticalNormalizedPosition = 0f;
         Row(board, "13");
 
-        board.SortXPButton.isOn = true;
+        board.SortXPButton.OnPointerClick(null);
         Play.Until(() => Find(board, "Anna") != null && Find(board, "Anna").TertiaryText.text == "200");
         Assert.Equal("1", Row(board, "Anna").MainText.text);
+        // one sort is on at a time, and coins bring their order back
+        Assert.False(board.SortCoinsButton.isOn);
+        board.SortCoinsButton.OnPointerClick(null);
+        Play.Until(() => Find(board, "Anna") != null && Find(board, "Anna").TertiaryText.text == 1200.ToString("N0"));
     }
 
     [Fact]

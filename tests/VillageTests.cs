@@ -352,6 +352,7 @@ public class VillageTests
         Play.ToVillage();
         ServerInventory("soft", 30);
         int hard = GameMaster.Instance.Inventory["hard"];
+        UnityEngine.Analytics.AnalyticsEvent.Sent.Clear();
 
         DragTo(LiftFromBuildMenu("fountain", GlobalNames.Buildings.Category.deco_buildings), new GridDimension(2, 8));
         Assert.True(Frames.confirmationDialoge.IsShown);
@@ -363,6 +364,8 @@ public class VillageTests
         Assert.Equal(hard - 2, GameMaster.Instance.Inventory["hard"]);
         Assert.Equal(10, Play.Account()["soft"]);
         Assert.Equal(hard - 2, Play.Account()["hard"]);
+        // the gems paid are reported, not the price
+        Assert.Contains(UnityEngine.Analytics.AnalyticsEvent.Sent, e => e.name == "item_acquired" && (float)e.data["amount"] == 2);
     }
 
     [Fact]

@@ -346,7 +346,8 @@ namespace GameServer
                             if (Balancing["goods"][(string)g["r"]] != null) Add(a, (string)g["r"], -(int)g["a"]);
                         Earn(a, q["actions"]["EARN"]);
                         Earn(a, q["actions"]["INSTANT_EARN"]);
-                        Add(a, cat + "_count", 1);
+                        // a village or seasonal quest counts only when it repeats, as the client counts it
+                        if ((cat != "village_quest" && cat != "seasonal_quest") || (bool)q["is_repeatable"]) Add(a, cat + "_count", 1);
                         if (cat == "neighbourhood_quest")
                         {
                             Guild g = OwnGuild(a);

@@ -90,7 +90,8 @@ namespace UnityEngine.UI
                     m_Group.NotifyToggleOn(this);
                 }
             }
-            if (notify && m_IsOn == value) onValueChanged.Invoke(m_IsOn);
+            // a toggle its group keeps on reports on
+            if (notify) onValueChanged.Invoke(m_IsOn);
         }
 
         public virtual void OnPointerClick(PointerEventData eventData)
