@@ -236,14 +236,11 @@ public static class GameHost
             GUIFrameWindowLeaderboard leaderboard = c as GUIFrameWindowLeaderboard;
             if (leaderboard != null && leaderboard.SortCoinsButton.animator == null)
             {
-                Toggle[] sorts = { leaderboard.SortCoinsButton, leaderboard.SortXPButton, leaderboard.SortAchievementButton };
-                foreach (Toggle sort in sorts)
+                // The sorts share one group, as one of them is on at a time.
+                ToggleGroup sorting = leaderboard.SortCoinsButton.transform.parent.gameObject.AddComponent<ToggleGroup>();
+                foreach (Toggle sort in new[] { leaderboard.SortCoinsButton, leaderboard.SortXPButton, leaderboard.SortAchievementButton })
                 {
                     sort.gameObject.AddComponent<Animator>();
-                }
-                ToggleGroup sorting = leaderboard.SortCoinsButton.transform.parent.gameObject.AddComponent<ToggleGroup>();
-                foreach (Toggle sort in sorts)
-                {
                     sort.group = sorting;
                 }
             }

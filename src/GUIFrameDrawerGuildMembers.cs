@@ -45,7 +45,7 @@ public class GUIFrameDrawerGuildMembers : GUIFrame
 		}
 
 		// Only admins can invite. This requires guildWindow.OwnMemberData to be set.
-		InviteButton.interactable = Singleton<GUIController>.Instance.frames.guildWindow.OwnMemberData.is_admin;
+		InviteButton.interactable = isAdmin;
 	}
 
 	public override void Hide ()

@@ -129,14 +129,13 @@ public class QuestManager : MonoBehaviour
 
     /// <summary>
     /// Adds a quest and, when it has an ending time earlier than every one tracked so far, moves
-    /// the single reset timer to it. A seasonal quest's end is left to its own timer, which fetches
-    /// it failed for the final window.
+    /// the single reset timer to it.
     /// </summary>
     public void AddQuest(QuestController quest)
     {
         if (!currentQuests.ContainsKey(quest.ServerData.id))
         {
-            if (!string.IsNullOrEmpty(quest.ServerData.ending_at) && quest.category != QuestCategory.seasonal_quest)
+            if (EndsOnResetTimer(quest))
             {
                 DateTime endingAt = DateTime.Parse(quest.ServerData.ending_at);
                 if (endingAt < nextTimeToReset)
@@ -150,6 +149,15 @@ public class QuestManager : MonoBehaviour
         {
             Debug.LogWarning("Quest " + quest.ServerData.id + " already exists");
         }
+    }
+
+    /// <summary>
+    /// A quest with an ending time ends on the reset timer, unless it is seasonal: a seasonal
+    /// quest's end is left to its own timer, whose fetch finds it failed and shows the final window.
+    /// </summary>
+    private static bool EndsOnResetTimer(QuestController quest)
+    {
+        return !string.IsNullOrEmpty(quest.ServerData.ending_at) && quest.category != QuestCategory.seasonal_quest;
     }
 
     public QuestController GetQuest(int id)
@@ -180,7 +188,7 @@ public class QuestManager : MonoBehaviour
         nextTimeToReset = DateTime.MaxValue;
         foreach (QuestController quest in currentQuests.Values)
         {
-            if (string.IsNullOrEmpty(quest.ServerData.ending_at) || quest.category == QuestCategory.seasonal_quest)
+            if (!EndsOnResetTimer(quest))
             {
                 continue;
             }

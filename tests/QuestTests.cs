@@ -228,6 +228,13 @@ public class QuestTests
         Assert.Equal(0.2f, entry.slider.value, 3);
     }
 
+    /// <summary>The lottery window, opened by its HUD button.</summary>
+    static Lottery.LotteryGUIFrameWindow OpenLottery()
+    {
+        Assert.True(GameHost.Press("LotteryButton"));
+        return Object.FindObjectOfType<Lottery.LotteryGUIFrameWindow>();
+    }
+
     static Lottery.CardController[] ReadyCards(int count)
     {
         Lottery.CardController[] cards = null;
@@ -240,8 +247,7 @@ public class QuestTests
     {
         Play.ToVillage();
         GameServer.Account account = Play.Account();
-        Lottery.LotteryGUIFrameWindow window = Object.FindObjectOfType<Lottery.LotteryGUIFrameWindow>();
-        Assert.True(GameHost.Press("LotteryButton"));
+        Lottery.LotteryGUIFrameWindow window = OpenLottery();
         Lottery.LotteryWelcomePanel welcome = window.LotteryManager.WelcomePanel;
         Assert.Equal("5", welcome.StartButton.ButtonText.text);
         int hard = GameMaster.Instance.Inventory["hard"];
@@ -268,8 +274,7 @@ public class QuestTests
     public void AClickElsewhereDisarmsTheTwoClickConfirmButton()
     {
         Play.ToVillage();
-        Lottery.LotteryGUIFrameWindow window = Object.FindObjectOfType<Lottery.LotteryGUIFrameWindow>();
-        Assert.True(GameHost.Press("LotteryButton"));
+        Lottery.LotteryGUIFrameWindow window = OpenLottery();
         AdditionalConfirmButton start = window.LotteryManager.WelcomePanel.StartButton;
         int hard = GameMaster.Instance.Inventory["hard"];
 
@@ -445,8 +450,7 @@ public class QuestTests
     {
         Play.ToVillage();
         GameServer.Account account = Play.Account();
-        Lottery.LotteryGUIFrameWindow window = Object.FindObjectOfType<Lottery.LotteryGUIFrameWindow>();
-        Assert.True(GameHost.Press("LotteryButton"));
+        Lottery.LotteryGUIFrameWindow window = OpenLottery();
         Lottery.LotteryGamePanel game = window.LotteryManager.GamePanel;
         window.LotteryManager.WelcomePanel.StartButton.ButtonComponent.onClick.Invoke();
         window.LotteryManager.WelcomePanel.StartButton.ButtonComponent.onClick.Invoke();
