@@ -36,24 +36,22 @@ public class AchievementsEntry : MonoBehaviour
             stageIcon[i].color = i < data.stage ? Color.white : ExtensionMethods.Alpha(Color.white, 0.1f);
         }
 
-        if (data.actions.ContainsKey("EARN"))
+        // XP is never shown as the reward icon. Only the first non-XP entry is displayed; without
+        // one, or without "EARN", the reward is hidden.
+        BalancingRequirement reward = data.actions.ContainsKey("EARN") ? data.actions["EARN"].Where(o => o.reference != "xp").FirstOrDefault() : null;
+        if (reward != null)
         {
-            // XP is never shown as the reward icon. Only the first non-XP entry is displayed.
-            BalancingRequirement reward = data.actions["EARN"].Where(o => o.reference != "xp").FirstOrDefault();
-            if (reward != null)
-            {
-                rewardImage.enabled = true;
-                rewardAmount.enabled = true;
-                progressBarArrowTip.enabled = true;
-                rewardImage.sprite = GameMaster.Instance.AssetBundleManager.GetResourceForAssetID<Sprite>("spr_" + reward.reference);
-                rewardAmount.text = reward.amount.ToString("N0");
-            }
-            else
-            {
-                progressBarArrowTip.enabled = false;
-                rewardImage.enabled = false;
-                rewardAmount.enabled = false;
-            }
+            rewardImage.enabled = true;
+            rewardAmount.enabled = true;
+            progressBarArrowTip.enabled = true;
+            rewardImage.sprite = GameMaster.Instance.AssetBundleManager.GetResourceForAssetID<Sprite>("spr_" + reward.reference);
+            rewardAmount.text = reward.amount.ToString("N0");
+        }
+        else
+        {
+            progressBarArrowTip.enabled = false;
+            rewardImage.enabled = false;
+            rewardAmount.enabled = false;
         }
 
         progress.text = current.ToString("N0") + " / " + target.ToString("N0");

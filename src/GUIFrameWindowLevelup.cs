@@ -153,7 +153,7 @@ public class GUIFrameWindowLevelUp : GUIFrameWindow
     }
 
     /// <summary>
-    /// The caller must have run SetRewards first, and earn.item must be set, or the loop throws.
+    /// The caller must have run SetRewards first.
     /// </summary>
     private void ClaimRewards()
     {
@@ -161,7 +161,8 @@ public class GUIFrameWindowLevelUp : GUIFrameWindow
         GameMaster.Instance.Inventory.ClaimRewards(earn.token, contentPanelRewards.position);
 
         // notify analytics about hard currency added
-        foreach (BalancingRequirement reward in earn.item)
+        // A level without item rewards has earn.item null.
+        foreach (BalancingRequirement reward in earn.item ?? new BalancingRequirement[0])
         {
             if (reward.reference == "hard")
             {

@@ -44,7 +44,7 @@ public class OpenUrlButtonController : MonoBehaviour
       if (this.urlLocaEntry.Contains("@"))
       {
         // this is an e-mail address
-        string actualSubject = Subject.Contains("{0}") ? MyEscapeURL(string.Format(Subject, UserConfig.UUID)) : Subject;
+        string actualSubject = Subject.Contains("{0}") ? MyEscapeURL(string.Format(Subject, UserConfig.UUID)) : MyEscapeURL(Subject);
 
         Debug.Log(string.Format("send email to: {0}\nSubject:\n{1}\nBody:\n**********\n{2}", urlLocaEntry, actualSubject, Body));
 

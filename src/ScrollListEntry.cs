@@ -93,12 +93,11 @@ public class ScrollListEntry : MonoBehaviour
         if (loadingSprite == null)
             loadingSprite = GameMaster.Instance.AssetBundleManager.GetResourceForAssetID<Sprite>("spr_default_avatar_DUMMY");
 
-        // The loading sprite is set directly on MainIcon; the callback only assigns the local
-        // parameter toBeSet.
+        // The loading sprite shows on MainIcon until the downloaded image replaces it.
         MainIcon.sprite = loadingSprite;
         ResourceLoader.LoadWebImage(this, url, delegate (Sprite image)
         {
-            toBeSet = image;
+            MainIcon.sprite = image;
         });
     }
 }

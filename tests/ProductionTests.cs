@@ -160,11 +160,13 @@ public class ProductionTests
         Assert.Equal(hard, Master.Inventory["hard"]);
     }
 
-    [Fact]
-    public void CollectedXpPastTheLevelSumLevelsUpAndTheWindowGivesTheRewards()
+    /// <summary>The farm's wheat collected one xp short of level 2, up to the level-up window.</summary>
+    static GameServer.Account LevelUpAtTheFarm(System.Action arrange = null)
     {
         BuildingController farm = OpenFarm();
         GameServer.Account account = Play.Account();
+        if (arrange != null)
+            arrange();
         account["xp"] = 49;
         Master.Inventory["xp"] = 49;
         ProductionWindow.TryStartProduction(Good("wheat"));
@@ -173,6 +175,13 @@ public class ProductionTests
         farm.Tapped();
 
         Play.Until(() => Frames.levelUpWindow.IsShown);
+        return account;
+    }
+
+    [Fact]
+    public void CollectedXpPastTheLevelSumLevelsUpAndTheWindowGivesTheRewards()
+    {
+        GameServer.Account account = LevelUpAtTheFarm();
         Assert.Equal(2, Master.LevelManager.CurLvl);
         Assert.Equal(2, Master.Inventory["lvl"]);
         Play.Until(() => account["lvl"] == 2);
@@ -182,6 +191,20 @@ public class ProductionTests
         Assert.Equal(farmTokens + 1, Master.Inventory["farm_token"]);
         Assert.Equal(account["soft"], Master.Inventory["soft"]);
         Assert.Equal(account["farm_token"], Master.Inventory["farm_token"]);
+    }
+
+    [Fact]
+    public void ALevelWithoutItemRewardsClosesItsWindowAndGivesItsTokens()
+    {
+        LevelUpAtTheFarm(() =>
+        {
+            lock (Play.Server.Lock) ((Newtonsoft.Json.Linq.JObject)Play.Server.Balancing["levels"]["2"]["earn"]).Remove("item");
+            Master.Balancing.levels["2"].earn.item = null;
+        });
+        int farmTokens = Master.Inventory["farm_token"];
+        Frames.levelUpWindow.acceptButton.onClick.Invoke();
+        Assert.False(Frames.levelUpWindow.IsShown);
+        Assert.Equal(farmTokens + 1, Master.Inventory["farm_token"]);
     }
 
     [Fact]

@@ -228,6 +228,27 @@ public class QuestTests
         Assert.Equal(0.2f, entry.slider.value, 3);
     }
 
+    [Fact]
+    public void AnAchievementWithoutARewardShowsNoneInItsReusedRow()
+    {
+        Play.ToVillage();
+        GameMaster.Instance.BuildingManager.FindFirstBuildingWithAssetID("town_hall").Tapped();
+        Assert.True(GameHost.Press("AchievementsButton"));
+        AchievementsEntry entry = null;
+        Play.Until(() => (entry = Object.FindObjectsOfType<AchievementsEntry>().FirstOrDefault(e => e.title.text == "Helper")) != null);
+        Assert.True(entry.rewardImage.enabled);
+        Assert.True(GameHost.Press("backgroundCloseButton"));
+
+        lock (Play.Server.Lock) ((JObject)Play.Server.Achievements[2]["stages"][0]).Remove("EARN");
+        GameMaster.Instance.BuildingManager.FindFirstBuildingWithAssetID("town_hall").Tapped();
+        Assert.True(GameHost.Press("AchievementsButton"));
+        Play.Frames(1);
+        entry = Object.FindObjectsOfType<AchievementsEntry>().First(e => e.title.text == "Helper");
+        Assert.False(entry.rewardImage.enabled);
+        Assert.False(entry.rewardAmount.enabled);
+        Assert.False(entry.progressBarArrowTip.enabled);
+    }
+
     /// <summary>The lottery window, opened by its HUD button.</summary>
     static Lottery.LotteryGUIFrameWindow OpenLottery()
     {
@@ -469,6 +490,28 @@ public class QuestTests
         ReadyCards(4)[0].GetComponent<Button>().onClick.Invoke();
         Play.Until(() => account.Lottery.Count == 3, 10);
         Play.Until(() => account["hard"] == GameMaster.Instance.Inventory["hard"], 10);
+    }
+
+    [Fact]
+    public void ADrawAgainRefusedForWantOfHardLeavesTheLotteryClosable()
+    {
+        Play.ToVillage();
+        Lottery.LotteryGUIFrameWindow window = OpenLottery();
+        Lottery.LotteryGamePanel game = window.LotteryManager.GamePanel;
+        window.LotteryManager.WelcomePanel.StartButton.ButtonComponent.onClick.Invoke();
+        window.LotteryManager.WelcomePanel.StartButton.ButtonComponent.onClick.Invoke();
+        ReadyCards(5)[0].GetComponent<Button>().onClick.Invoke();
+        Play.Until(() => game.DrawAgainButton.gameObject.activeSelf, 10);
+        Play.Frames(2);
+        GameMaster.Instance.Inventory["hard"] = 0;
+
+        game.DrawAgainButton.ButtonComponent.onClick.Invoke();
+        game.DrawAgainButton.ButtonComponent.onClick.Invoke();
+        Play.Until(() => Gui.frames.confirmationDialoge.IsShown);
+        Gui.frames.confirmationDialoge.NoButton.onClick.Invoke();
+
+        Assert.True(game.CloseButton.interactable);
+        Assert.True(Gui.backgroundCloseButton.interactable);
     }
 
     [Fact]

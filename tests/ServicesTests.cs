@@ -370,6 +370,11 @@ public class ServicesTests
         Assert.StartsWith("mailto:support@example.com?subject=Support%20request%20", Application.openedURLs[0]);
         Assert.Contains("&body=Dear%20support%20team%2c", Application.openedURLs[0].Replace("%2C", "%2c"));
         Assert.Equal("https://example.com/village", Application.openedURLs[1]);
+
+        // a subject without the placeholder is escaped as well
+        Gui.frames.settings.GetComponentsInChildren<OpenUrlButtonController>().First(c => c.name == "SupportMailButton").Subject = "Ideas & praise";
+        Assert.True(GameHost.Press("SupportMailButton"));
+        Assert.StartsWith("mailto:support@example.com?subject=Ideas%20%26%20praise&body=", Application.openedURLs[2]);
     }
 
     [Fact]

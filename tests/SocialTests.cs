@@ -182,6 +182,19 @@ public class SocialTests
     }
 
     [Fact]
+    public void ThePlayerListShowsThePlayersAvatars()
+    {
+        Play.ToVillage();
+        GameServer.Account carl = Play.Server.NewAccount(null);
+        carl.AvatarUrl = Play.Server.Url + "/api/serverstatus";
+        InHilltop("active", true);
+        OpenGuild();
+        Click(Frames.guildWindow.guildMembersDrawer.InviteButton);
+        ScrollListEntry row = Row(Frames.inviteToGuild, carl.Username);
+        Play.Until(() => row.MainIcon.sprite != null && row.MainIcon.sprite.name == carl.AvatarUrl, 10);
+    }
+
+    [Fact]
     public void LeavingTheGuildAfterConfirming()
     {
         Play.ToVillage();

@@ -96,7 +96,6 @@ namespace Lottery
 			cardControllers = new List<CardController>();
 
 			DrawAgainButton.OnConfirmedClick += PayToDrawAgain;
-			DrawAgainButton.OnConfirmedClick += delegate { SetAllowedToCloseWindow(false); };
 			DrawAgainButton.gameObject.SetActive(false);
 
 			PlayAgainButton.OnConfirmedClick += PayToPlay;
@@ -174,7 +173,8 @@ namespace Lottery
 			List<BalancingRequirement> lotteryCosts = lotteryServerData_local[0].actions["GIVE"];
 
 			InventoryPayment payment = new InventoryPayment { giveRequirements = lotteryCosts, showConfirmationDialoge = false};
-			payment.positiveAction = () => { StartLottery(); Messenger.Broadcast("hardCurrencySpent", payment.giveRequirements[0].amount, AnalyticsManager.HARDCURRENCYTRANSACTIONCONTEXT.LotteryDrawAgain, string.Empty); };
+			// Closing is barred only once the draw is paid, so a refused payment leaves the window closable.
+			payment.positiveAction = () => { StartLottery(); SetAllowedToCloseWindow(false); Messenger.Broadcast("hardCurrencySpent", payment.giveRequirements[0].amount, AnalyticsManager.HARDCURRENCYTRANSACTIONCONTEXT.LotteryDrawAgain, string.Empty); };
 			payment.Execute();
 		}
 

@@ -36,7 +36,7 @@ namespace GameServer
     public class Account
     {
         public int Id;
-        public string Token, Uuid, Email, Password, FacebookId, Username, Locale = "en_GB", PushPlayerId;
+        public string Token, Uuid, Email, Password, FacebookId, Username, Locale = "en_GB", PushPlayerId, AvatarUrl = "";
         public bool FastMode, PushEnabled;
         public Dictionary<string, int> Inventory = new Dictionary<string, int>();
         public List<Building> Buildings = new List<Building>();

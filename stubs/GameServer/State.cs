@@ -340,7 +340,7 @@ namespace GameServer
             JObject actions = new JObject();
             actions["IS"] = new JArray(Requirement(reference, a[reference]));
             actions["HAVE"] = new JArray(Requirement(reference, (int)s["HAVE"]));
-            actions["EARN"] = s["EARN"].DeepClone();
+            if (s["EARN"] != null) actions["EARN"] = s["EARN"].DeepClone();
             JObject d = new JObject();
             d["id"] = Achievements.IndexOf(ach) + 1;
             d["key"] = ach["key"];
@@ -393,7 +393,7 @@ namespace GameServer
         public JObject PlayerInfo(Account a)
         {
             JObject p = new JObject();
-            p["avatar_url"] = "";
+            p["avatar_url"] = a.AvatarUrl;
             p["id"] = a.Id;
             p["level"] = a["lvl"];
             p["username"] = a.Username;
