@@ -114,7 +114,7 @@ public class AdStarterDisplay : MonoBehaviour
 
 	private void ShowAdButtonClicked()
 	{
-        if (cachedAdsManager.canViewAds)
+        if (cachedAdsManager.CheckIfCanShowVideo())
         {
             if(cachedUpdateAdTimerCoroutine != null)
                 StopCoroutine(cachedUpdateAdTimerCoroutine);

@@ -172,8 +172,8 @@ public class GUIFrame : MonoBehaviour {
 				OnFrameHide();
 			}
 
+			bool firstAnimatingAnimator = false;
 			if(animators!=null&&animators.Count>0) {
-				bool firstAnimatingAnimator = false;
 				foreach (Animator a in animators) {
 					if(a.isInitialized) {
 						a.SetBool("SHOW", false);
@@ -186,7 +186,8 @@ public class GUIFrame : MonoBehaviour {
 					}
 				}
 			}
-			if(CanvasGroup != null) {
+			// With a close animation playing, DisableCanvasGroupDelayed deactivates the object once it ends.
+			if(CanvasGroup != null && !firstAnimatingAnimator) {
 				CanvasGroup.gameObject.SetActive(false);
 			}
 		}
@@ -216,9 +217,8 @@ public class GUIFrame : MonoBehaviour {
 	IEnumerator EnableScrollsDelayed(Animator a) {
 		var showStateReached = false;
 		var stillWantToShow = true;
-		// Loop runs only while the animator is not yet initialized, holding scrolls at the top,
-		// (0, 1), until then.
-		while(!showStateReached && stillWantToShow && !a.isInitialized) {
+		// Holds scrolls at the top, (0, 1), until the open state is reached or the frame hides again.
+		while(!showStateReached && stillWantToShow) {
 			foreach (ScrollRect s in scrolls) {
 				s.normalizedPosition = scrollResetPosition;
 			}

@@ -46,8 +46,8 @@ public class GUIFrameDrawerFriendsMenu : GUIFrameDrawer
 		var request = new ServerRequest<List<PlayerData>> ("social/friends");
 		request.subkey = "friend_list";
 		request.positiveAction = delegate(List<PlayerData> friends) {
-			// An empty or null friend list leaves the pool as it was, so stale entries may remain.
-			if (friends != null && friends.Count > 0) {
+			// An empty friend list clears the pool; a null one leaves it as it was.
+			if (friends != null) {
 				friendPool.FillPool(friends);
 			}
 		};

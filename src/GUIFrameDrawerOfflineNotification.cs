@@ -46,10 +46,9 @@ public class GUIFrameDrawerOfflineNotification : GUIFrameDrawer {
             DetailDescription.text = string.Format(GameMaster.Instance.LocaManager.GetLocalisedString(DetailDescription.name), error);
         }
         this.ShowWithoutHidingOtherWindows();
-        StartCoroutine(WaitForAnimatorToInitialize());
-        if (OfflineWindowAnimator != null && OfflineWindowAnimator.isInitialized)
+        if (OfflineWindowAnimator != null)
         {
-            OfflineWindowAnimator.SetBool("SHOW", true);
+            StartCoroutine(WaitForAnimatorToInitialize());
         }
         // Polling is restarted only if it was stopped after loading, so two loops never run at
         // once.
@@ -65,6 +64,7 @@ public class GUIFrameDrawerOfflineNotification : GUIFrameDrawer {
         {
             yield return false;
         }
+        OfflineWindowAnimator.SetBool("SHOW", true);
     }
 
     private void OnOnline()
@@ -77,7 +77,7 @@ public class GUIFrameDrawerOfflineNotification : GUIFrameDrawer {
         {
             OfflineWindowAnimator.SetBool("SHOW", false);
         }
-        DoAfterAnimation();
+        StartCoroutine(WaitForAnimationToFinish());
         SetIsOffline(false);
     }
 

@@ -85,11 +85,14 @@ public class GUIFrameWindowConfirmation : GUIFrameWindow
                 AddSaveButtonListener(NoButton, negativeAction);
             }
         }
-        else if(positiveAction != null)
+        else
         {
             currentPositiveButton = AcceptButton;
 
-            AddSaveButtonListener(AcceptButton, positiveAction);
+            if (positiveAction != null)
+            {
+                AddSaveButtonListener(AcceptButton, positiveAction);
+            }
         }
         
         // Tapping the background can't close the dialog. Hide turns it back on.

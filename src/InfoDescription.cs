@@ -56,8 +56,8 @@ public class InfoDescription : GUIFrame {
 				Screen.height - descHeight);
 		}
 		// lower bounds
-		else if (descriptionTransform.position.y < -descHeight) {
-			descriptionTransform.position = new Vector2(descriptionTransform.position.x,  - descHeight);
+		else if (descriptionTransform.position.y < descHeight) {
+			descriptionTransform.position = new Vector2(descriptionTransform.position.x, descHeight);
 		}
 	}
 }

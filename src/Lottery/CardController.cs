@@ -144,9 +144,8 @@ namespace Lottery
                 {
                     deltaPos = dist;
                 }
-                // Translate defaults to local space while dist is in world space; they agree only
-                // without rotation.
-                transform.Translate(deltaPos);
+                // dist is in world space, so the step is applied in world space whatever the rotation.
+                transform.position += deltaPos;
                 yield return new WaitForEndOfFrame();
             }
             Moving = false;

@@ -20,7 +20,8 @@ namespace Lottery
             alreadyPayed = false;
 			StartButton.ButtonText.text = ServerResponse.LotteryCosts.ToString("N0");
 
-			// Subscribed on every Show, so repeated opens add further handlers to the same button.
+			// Removed before it is added, so repeated opens keep one handler on the button.
+			StartButton.OnConfirmedClick -= PayToPlay;
 			StartButton.OnConfirmedClick += PayToPlay;
 			StartButton.gameObject.SetActive(true);
 		}
@@ -28,12 +29,11 @@ namespace Lottery
 		void PayToPlay()
 		{
 			InventoryPayment payment = new InventoryPayment { giveRequirements = new List<BalancingRequirement> { new BalancingRequirement { amount = ServerResponse.LotteryCosts, reference = "hard" } }, showConfirmationDialoge = false };
-			payment.positiveAction = () => { if (OnStartConfirmedClicked != null) { OnStartConfirmedClicked() ; Messenger.Broadcast("hardCurrencySpent", payment.giveRequirements[0].amount, AnalyticsManager.HARDCURRENCYTRANSACTIONCONTEXT.LotteryPlay, string.Empty); } };
-			// Guards against paying twice per showing; reset when the tab is shown again.
+			payment.positiveAction = () => { alreadyPayed = true; if (OnStartConfirmedClicked != null) { OnStartConfirmedClicked() ; Messenger.Broadcast("hardCurrencySpent", payment.giveRequirements[0].amount, AnalyticsManager.HARDCURRENCYTRANSACTIONCONTEXT.LotteryPlay, string.Empty); } };
+			// Guards against paying twice per showing; set once paid, reset when the tab is shown again.
 			if (!alreadyPayed) 
 			{ 
 				payment.Execute();
-				alreadyPayed = true; 
 			}
 		}
 	}
