@@ -250,7 +250,7 @@ public class GameStateManager : MonoBehaviour
         LoadVillageIfNeeded(); // this will make the api request directly so that it can be run in parallel while the balancing data is loaded
         Messenger.Broadcast("loadingStatus", "Load Balancing", 0.20f);
         Coroutine loadBalancing = StartCoroutine(LoadBalancingCo());
-        StartCoroutine(DownloadAssetBundles());
+        Coroutine assetList = StartCoroutine(DownloadAssetBundles());
 
         yield return loadBalancing;
 
@@ -266,6 +266,7 @@ public class GameStateManager : MonoBehaviour
         gameMaster.LevelManager.Init(gameMaster.Balancing.levels, gameMaster.Inventory["xp"]);
 
         // Load the rest of the asset bundles in parallel while we wait for the scenes to load
+        yield return assetList;
         yield return StartCoroutine(WaitForAssetBundles());
 
         Messenger.Broadcast("loadingStatus", "Wait for main scene", 0.92f);

@@ -46,10 +46,8 @@ public class Console : MonoBehaviour
 
     private void Awake()
     {
-        // FindObjectOfType may return this instance, so only a different existing console causes
-        // this one to be destroyed.
-        Console otherConsole = FindObjectOfType<Console>();
-        if (otherConsole != null && otherConsole != this)
+        // Only a different console kept from before causes this one to be destroyed.
+        if (Instance != null && Instance != this)
         {
             Destroy(gameObject);
             return;

@@ -91,8 +91,8 @@ public static class TimeHelper
     public static string GetNearestHourMinuteTimeString(int seconds) {
         TimeSpan time = TimeSpan.FromSeconds(seconds);
 
-        if (time.Hours > 0) {
-            return (time.Hours + 1) + GameMaster.Instance.LocaManager.GetLocalisedString("global", "hours_short");
+        if ((int)time.TotalHours > 0) {
+            return ((int)time.TotalHours + 1) + GameMaster.Instance.LocaManager.GetLocalisedString("global", "hours_short");
         } else if (time.Minutes > 0) {
             return (time.Minutes + 1) + GameMaster.Instance.LocaManager.GetLocalisedString("global", "minutes_short");
         } else {

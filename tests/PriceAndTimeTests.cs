@@ -29,5 +29,7 @@ public class PriceAndTimeTests
         Assert.Equal("0s", TimeHelper.GetHourMinuteTimeString(0));
         Assert.Equal("1 days 1 hours ", TimeHelper.GetDaysHoursTimeString(90000));
         Assert.Equal("0h", TimeHelper.GetDaysHoursTimeString(1800));
+        // rounded up to the next hour, days counted in: 25 hours
+        Assert.Equal("26h", TimeHelper.GetNearestHourMinuteTimeString(90000));
     }
 }

@@ -74,6 +74,21 @@ public class StartupTests
         Assert.Contains(Adjust.TrackedEvents, e => e.eventToken == "ADJUST_EVENT_TOKEN_USER_LOGIN");
         Assert.Equal(accounts, Play.Server.Accounts.Count);
         Assert.Equal(PlayerPrefs.GetString("auth_token"), GameMaster.Instance.UserConfig.ServerData.auth_token);
+        // the reloaded scene's console gives way to the kept one
+        Play.Frames(0.2);
+        Assert.Single(Object.FindObjectsOfType<Console>());
+    }
+
+    [Fact]
+    public void ALateAssetListIsWaitedForBeforeTheVillage()
+    {
+        Play.Boot();
+        Play.Server.SlowPath = "cdn/assets/platform/";
+        Play.Server.SlowDelay = System.TimeSpan.FromSeconds(3);
+        Play.ConfirmTerms();
+        Play.AnswerPush("AcceptButton");
+        Play.Until(() => GameHost.VillagesLoaded == 1, 30);
+        Assert.NotNull(GameMaster.Instance.AssetBundleManager.bundle);
     }
 
     [Fact]

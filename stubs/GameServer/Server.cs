@@ -114,6 +114,9 @@ namespace GameServer
         public TimeSpan AdCooldown = TimeSpan.FromSeconds(30);
         /// <summary>While set, every request gets 503 Service Unavailable, as a server that can't be reached.</summary>
         public bool Unavailable;
+        /// <summary>Requests whose path starts with SlowPath are answered only after SlowDelay, as on a slow network.</summary>
+        public string SlowPath;
+        public TimeSpan SlowDelay;
         public string Url { get; private set; }
 
         HttpListener listener;
@@ -235,6 +238,7 @@ namespace GameServer
             {
                 if (Unavailable) throw new Refused("unavailable", 503);
                 Request r = Parse(c.Request);
+                if (SlowPath != null && r.Path.StartsWith(SlowPath)) Thread.Sleep(SlowDelay);
                 lock (Lock) reply = Handle(r);
             }
             catch (Refused e) { code = e.Code; reply = Error(e.ErrorId); }
