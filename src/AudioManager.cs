@@ -100,7 +100,7 @@ public class AudioManager : MonoBehaviour {
         PlaySound(OverlayMusic, soundPath);
         // The theme resumes once the overlay clip ends; StartThemeMusic skips it if music is
         // already playing.
-        Invoke("StartThemeMusic", OverlayMusic.clip.length);
+        Invoke("StartThemeMusic", OverlayMusic.clip != null ? OverlayMusic.clip.length : 0f);
     }
 
     private void PlaySound(AudioSource source, string soundPath) {
@@ -124,6 +124,7 @@ public class AudioManager : MonoBehaviour {
         AudioSource freeSource = GetFreeAudioSource();
         if (freeSource != null) {
             string pickUpSoundPath;
+            freeSource.pitch = 1f;
             // A dedicated sound keeps normal pitch; the generic pickup varies pitch in 0.6 to 1.4
             // so repeated pickups sound different.
             if (!specialSounds.TryGetValue("pickUp_" + assetID, out pickUpSoundPath)) {

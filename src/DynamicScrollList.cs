@@ -134,7 +134,7 @@ public class DynamicScrollList<T, R> : ItemPool<T, R> where T : MonoBehaviour
                         // Items pushed past maxItems are recycled from the oldest end, so the
                         // oldest index moves forward by that overflow; with 12 pooled, 3 added and
                         // max 12 it moves by 3.
-                        var startOffset = Items.Count + cappedEnd - maxItems;
+                        var startOffset = Mathf.Max(0, Items.Count + cappedEnd - maxItems);
                         OldestAddIndex += startOffset;
                     }
                     break;
@@ -144,7 +144,7 @@ public class DynamicScrollList<T, R> : ItemPool<T, R> where T : MonoBehaviour
                     {
                         // Adding at the front recycles items from the newest end, so the latest
                         // index moves back by the overflow.
-                        var endOffset = Items.Count + cappedEnd - maxItems;
+                        var endOffset = Mathf.Max(0, Items.Count + cappedEnd - maxItems);
                         LatestAddIndex -= endOffset;
                     }
                     break;

@@ -144,7 +144,8 @@ public class ItemPool<T, R> where T : MonoBehaviour
                 case ItemPoolFillType.AdditiveFront:
                     //NOTE: Doesn't clip correctly if circularPosition is not at the first element
                     poolStartIndex = circularPosition - 1;
-                    if (poolStartIndex < 0) poolStartIndex = Items.Count - 1;
+                    // Below the clip limit new items are made in front instead of wrapping round.
+                    if (poolStartIndex < 0 && clipToMax && Items.Count >= maxItems) poolStartIndex = Items.Count - 1;
                     break;
                 case ItemPoolFillType.Additive:
                     // Appending goes on from the first slot past those already filled.
@@ -253,6 +254,7 @@ public class ItemPool<T, R> where T : MonoBehaviour
                         // A new front item shifts every index up by one, so the ring start is
                         // reset to it.
                         Items.Insert(0, poolItem);
+                        poolItem.transform.SetAsFirstSibling();
                         circularPosition = 0;
                     }
                     else

@@ -8,7 +8,7 @@ public class RenderQueueSetup : ScriptableObject
     public List<RenderQueueMaterialEntry> allEntries = new List<RenderQueueMaterialEntry>();
 
     [SerializeField, HideInInspector]
-    public Dictionary<int, RenderQueueLayerEntry> allLayers = new Dictionary<int, RenderQueueLayerEntry>();
+    public List<RenderQueueLayerEntry> allLayers = new List<RenderQueueLayerEntry>();
     [SerializeField, HideInInspector]
     public string[] allLayerStrings;
 
@@ -44,8 +44,8 @@ public class RenderQueueSetup : ScriptableObject
     }
 
     /// <summary>
-    /// Rebuilds the layer names in dictionary enumeration order, which is not guaranteed to follow
-    /// the layer index order.
+    /// Rebuilds the layer names in list order, which is not guaranteed to follow the layer index
+    /// order.
     /// </summary>
     public void RefreshLayerStrings()
     {
@@ -55,7 +55,7 @@ public class RenderQueueSetup : ScriptableObject
 
         foreach (var entry in allLayers)
         {
-            layers.Add(entry.Value.layerName);
+            layers.Add(entry.layerName);
         }
 
         allLayerStrings = layers.ToArray();
@@ -66,9 +66,10 @@ public class RenderQueueSetup : ScriptableObject
     /// </summary>
     public int GetRenderQueueForEntry(RenderQueueMaterialEntry entry)
     {
-        if (allLayers.ContainsKey(entry.layerIndex))
+        RenderQueueLayerEntry layer = allLayers.Find(l => l.layerIndex == entry.layerIndex);
+        if (layer != null)
         {
-            return allLayers[entry.layerIndex].renderQueueOrder;
+            return layer.renderQueueOrder;
         }
         return -1;
     }

@@ -40,9 +40,13 @@ namespace TMPro
 
         public void Call()
         {
-            // Handlers run in the order they were added.
-            for (LinkedListNode<Action> node = delegates.First; node != null; node = node.Next)
+            // Handlers run in the order they were added; the next node is taken first, so a handler
+            // may remove itself.
+            for (LinkedListNode<Action> node = delegates.First, next; node != null; node = next)
+            {
+                next = node.Next;
                 node.Value();
+            }
         }
     }
 
@@ -75,8 +79,11 @@ namespace TMPro
 
         public void Call(A a)
         {
-            for (LinkedListNode<Action<A>> node = delegates.First; node != null; node = node.Next)
+            for (LinkedListNode<Action<A>> node = delegates.First, next; node != null; node = next)
+            {
+                next = node.Next;
                 node.Value(a);
+            }
         }
     }
 
@@ -108,8 +115,11 @@ namespace TMPro
 
         public void Call(A a, B b)
         {
-            for (LinkedListNode<Action<A, B>> node = delegates.First; node != null; node = node.Next)
+            for (LinkedListNode<Action<A, B>> node = delegates.First, next; node != null; node = next)
+            {
+                next = node.Next;
                 node.Value(a, b);
+            }
         }
     }
 
@@ -141,8 +151,11 @@ namespace TMPro
 
         public void Call(A a, B b, C c)
         {
-            for (LinkedListNode<Action<A, B, C>> node = delegates.First; node != null; node = node.Next)
+            for (LinkedListNode<Action<A, B, C>> node = delegates.First, next; node != null; node = next)
+            {
+                next = node.Next;
                 node.Value(a, b, c);
+            }
         }
     }
 
