@@ -138,7 +138,7 @@ public class ServerController : MonoBehaviour
         }
         else 
         {
-            var currentTime = DateTime.UtcNow + TimeHelper.serverClientTimeDiff;
+            var currentTime = DateTime.UtcNow - TimeHelper.serverClientTimeDiff;
             Debug.LogWarning("Server request to " + serverRequest.url + " was not successful. Servertime now: " + currentTime.ToString());
 
             if (serverRequest.negativeAction != null)
