@@ -149,7 +149,7 @@ public class GUIFrameWindowQuestInfoSeasonalContribute : GUIFrameWindowQuestInfo
 		if(curQuest.ServerData.info == "endless")
 		{
 			m_EndlessRewardPanel.SetActive(true);
-			m_EndlessRewardText.text = goodAmountSelector.CurrentGoodAmount.ToString();
+			m_EndlessRewardText.text = (curQuest.ServerData.actions["EARN"][0].amount * goodAmountSelector.CurrentGoodAmount).ToString();
 			// Handlers are reset first so reopening the window never stacks duplicate update
 			// callbacks.
 			goodAmountSelector.OnGoodOrAmountChanged = null;
@@ -215,14 +215,15 @@ public class GUIFrameWindowQuestInfoSeasonalContribute : GUIFrameWindowQuestInfo
 		}
 		else
 		{
-	       // Lerps over 0.4 seconds from the meter's current value; the loop can end just short of
-	       // the target value.
+	       // Lerps over 0.4 seconds from the meter's current value, then sets the target value, which
+	       // the loop can end just short of.
 	       while (timer / duration < 1f)
 	       {
 	           contributeMeter.value = Mathf.Lerp(startPosition, alreadyCompletedStepsOffset + currentStepCompleted, timer / duration);
 	           timer += Time.deltaTime;
 	           yield return new WaitForEndOfFrame();
 	       }
+	       contributeMeter.value = alreadyCompletedStepsOffset + currentStepCompleted;
 		}
 		// The button is enabled again only when a positive amount is selected.
 		goodAmountSelector.acceptButton.interactable = goodAmountSelector.CurrentGoodAmount > 0;
@@ -233,7 +234,9 @@ public class GUIFrameWindowQuestInfoSeasonalContribute : GUIFrameWindowQuestInfo
     { 
         if (!_AllowContribute)
             return;
-        goodAmountSelector.acceptButton.interactable = true;
+        // The button stays off while the donation is pending; the reply or a refusal turns it back
+        // on.
+        goodAmountSelector.acceptButton.interactable = false;
         BalancingRequirement contributeRequirement = goodAmountSelector.CreateBalancingRequirementFromSelectedGood();
         // The goods are deducted locally before the request; a failed response gives them back.
         GameMaster.Instance.Inventory.ExecuteRequirement(contributeRequirement, true);
@@ -250,6 +253,7 @@ public class GUIFrameWindowQuestInfoSeasonalContribute : GUIFrameWindowQuestInfo
         serverRequest.negativeAction = (UnityAction<ServerResponse>)Delegate.Combine(serverRequest.negativeAction, (UnityAction<ServerResponse>)delegate
         {
             GameMaster.Instance.Inventory.ExecuteRequirement(contributeRequirement, false);
+            goodAmountSelector.acceptButton.interactable = true;
         });
         serverRequest.positiveAction = (UnityAction)Delegate.Combine(serverRequest.positiveAction, (UnityAction)delegate
         {

@@ -175,8 +175,12 @@ public class GUIFrameWindowSeasonalQuestFinal : GUIFrameWindow
             // through their token entries.
             GameMaster.Instance.Inventory.ClaimRewards(m_BuildingTokenRewardList, contentPanelRewards.position);
             GameMaster.Instance.Inventory.ClaimRewards(m_ItemRewardList, contentPanelRewards.position);
+            // Claimed once: a later claim without a new show finds the lists empty.
+            m_BuildingTokenRewardList.Clear();
+            m_ItemRewardList.Clear();
 
-            GameMaster.Instance.QuestManager.CurrentSeasonalQuest.DestroyQuest();
+            if (GameMaster.Instance.QuestManager.CurrentSeasonalQuest != null)
+                GameMaster.Instance.QuestManager.CurrentSeasonalQuest.DestroyQuest();
         };
         request.Send();
     }

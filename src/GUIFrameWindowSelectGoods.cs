@@ -253,10 +253,10 @@ public class GUIFrameWindowSelectGoods : GUIFrameWindow
         GameMaster.Instance.Inventory.ExecuteRequirement(contributeRequirement, true);
 
         WWWForm form = new WWWForm();
-        form.AddField("quest[id]", GameMaster.Instance.QuestManager.CurrentGuildQuest.ServerData.id);
+        form.AddField("quest[id]", guildQuest.ServerData.id);
         form.AddField("quest[asset_id]", contributeRequirement.reference);
         form.AddField("quest[amount]", contributeRequirement.amount);
-        form.AddField("quest[category]", GameMaster.Instance.QuestManager.CurrentGuildQuest.category.ToString());
+        form.AddField("quest[category]", guildQuest.category.ToString());
 
         ServerRequest request = new ServerRequest("gamestate/quests/contribute");
         request.form = form;

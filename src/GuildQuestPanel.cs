@@ -66,13 +66,14 @@ public class GuildQuestPanel : WindowTab
 
 	/// <summary>
 	/// The display is refreshed once when the quest's server data changes, and then this handler
-	/// removes itself. UpdateQuestDisplay subscribes again, so the refresh continues for later
-	/// changes.
+	/// removes itself from that quest. UpdateQuestDisplay subscribes again to the current guild
+	/// quest, so the refresh continues for later changes.
 	/// </summary>
 	private void OnQuestServerDataChangedHandler()
 	{
+		QuestControllerGuild changedQuest = currentQuest;
 		UpdateQuestDisplay();
-		currentQuest.OnServerDataChanged -= OnQuestServerDataChangedHandler;
+		changedQuest.OnServerDataChanged -= OnQuestServerDataChangedHandler;
 	}
 
 	public override void Show()

@@ -57,6 +57,8 @@ public class GuildRequestedItem : MonoBehaviour
 	/// </summary>
 	private void AcceptRequest()
 	{
+		// Accepted once: the entry stays off until the panel is shown again.
+		buttonComponent.interactable = false;
 		GameMaster.Instance.Inventory.ExecuteRequirement(new BalancingRequirement
 		{
 			amount = RequestData.amount,

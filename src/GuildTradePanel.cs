@@ -78,7 +78,7 @@ public class GuildTradePanel : WindowTab
 
 		for(; counter < RequestItems.Length; counter++)
 		{
-			if (counter < 1)
+			if (counter == openRequests.Count)
         		RequestItems[counter].Clear();
 			else
 				RequestItems[counter].IsLocked = true;

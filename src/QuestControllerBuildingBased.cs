@@ -109,6 +109,7 @@ public class QuestControllerBuildingBased : QuestController
             else
             {
                 Debug.LogWarning("Could not find " + questResourceName);
+                return;
             }  
         }
 
@@ -220,7 +221,10 @@ public class QuestControllerBuildingBased : QuestController
         // and the obstacle is switched off again.
         if (!ServerData.is_repeatable)
         {
-            targetBuilding.OnBuildingTapped -= TargetTapped;
+            if (targetBuilding != null)
+            {
+                targetBuilding.OnBuildingTapped -= TargetTapped;
+            }
         }
         else
         {

@@ -7,13 +7,14 @@ using UnityEngine;
 public class TutorialChapter : TutorialStep {
 
 	/// <summary>
-	/// If the condition already holds, the chapter is finished and destroyed without playing.
+	/// If the condition already holds, the chapter is finished and destroyed without playing, and
+	/// without the cleanup that would end a chapter already running.
 	/// </summary>
 	public override void StartStep()
 	{
 		if(CheckCompletion())
 		{
-			AllStepsCompleted();
+			base.AllStepsCompleted();
 		}
 		else
 		{

@@ -46,6 +46,10 @@ public class TutorialStepBoost : TutorialStep
 		if(Completed)
 			return;
 		master.tutorialArrow.HideArrow();
+		if(boostButton != null)
+		{
+			boostButton.OnConfirmedClick -= CompleteStep;
+		}
 		if(boostButton != null && enabledButton)
 		{
 			boostButton.ButtonComponent.interactable = false;

@@ -11,12 +11,9 @@ public class TutorialStepFocusFlower : TutorialStep {
 	public override void StartStep()
 	{
 		base.StartStep();
-		FlowerController flower = GameMaster.Instance.FlowerManager.flowers[0];
+		FlowerController flower = GameMaster.Instance.FlowerManager.flowers.Count > 0 ? GameMaster.Instance.FlowerManager.flowers[0] : null;
 
         GridDimension spawnpoint = new GridDimension(-10, -10);
-
-        // Runs before the null check, so a missing flower throws here rather than being logged.
-        flower.transform.position = spawnpoint.Position3D();
 
         if (flower == null)
 		{
@@ -25,6 +22,7 @@ public class TutorialStepFocusFlower : TutorialStep {
 		}
 		else
 		{
+            flower.transform.position = spawnpoint.Position3D();
             CachedSingleton<CameraController>.Instance.AnimateTo(flower.transform.position, AnimationTime);
 			Invoke("CompleteStep", AnimationTime + DelayToComplete);
 		}

@@ -23,14 +23,14 @@ public class TutorialStepSelectToggle : TutorialStep {
     }
 
     void OnValueChangedHandler(bool isOn) {
-        // Switching the toggle off does not complete the step; the listener stays attached after
-        // completion.
+        // Switching the toggle off does not complete the step; completing removes the listener.
         if (isOn) {
             CompleteStep();
         }
     }
 
     public override void CompleteStep() {
+        toggle.onValueChanged.RemoveListener(OnValueChangedHandler);
         master.tutorialArrow.HideArrow();
         base.CompleteStep();
     }

@@ -15,4 +15,9 @@ public class TutorialStepShowDialoge_CPT : TutorialStep  {
         // Lock everything except the positive button, so the dialog can only be confirmed.
         master.SetSelectableSolo(GUIController.Instance.frames.confirmationDialoge.currentPositiveButton);
     }
+
+    public override void CompleteStep() {
+        master.tutorialArrow.HideArrow();
+        base.CompleteStep();
+    }
 }

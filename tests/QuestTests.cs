@@ -321,6 +321,8 @@ public class QuestTests
         }
         selector.acceptButton.onClick.Invoke();
 
+        // no second donation while the first is pending
+        Assert.False(selector.acceptButton.interactable);
         Assert.Equal(25, GameMaster.Instance.Inventory["wheat"]);
         Play.Until(() => window.contributeSliderHandleLabel.text == "5 / 10");
         Assert.Equal(5, selector.MaxGoodAmount);
@@ -488,6 +490,7 @@ public class QuestTests
         Play.Until(() => GameMaster.Instance.Inventory["wheat"] == 10);
         Assert.Equal(10, account["wheat"]);
         Assert.Equal("0 / 10", window.contributeSliderHandleLabel.text);
+        Assert.True(window.goodAmountSelector.acceptButton.interactable);
     }
 
     [Fact]
@@ -520,5 +523,41 @@ public class QuestTests
         Assert.Equal(0, account["wheat"]);
         Assert.Equal(2, account["bread"]);
         Play.Until(() => Quests.CurrentSeasonalQuest.ServerData.id != quest.ServerData.id);
+    }
+
+    [Fact]
+    public void AVillageQuestWithoutItsModelStillOpensAtItsBuilding()
+    {
+        Play.ToVillage();
+        lock (Play.Server.Lock) Play.Account().Buildings.Add(new GameServer.Building { id = 8000, asset_id = "village_square", grid_pos_x = 8, grid_pos_z = 2 });
+        Quests.FetchNewQuests();
+        Play.Until(() => ServerQuest("vquest_square") != null);
+        // a quest the game's bundle holds no model for
+        lock (Play.Server.Lock) ServerQuest("vquest_square")["key"] = "vquest_well";
+        Singleton<SceneLoadingManager>.Instance.RestartGame();
+        Play.Until(() => GameHost.VillagesLoaded == 2 && Quest("vquest_well") != null, 30);
+
+        GameMaster.Instance.BuildingManager.GetBuilding(8000).Tapped();
+        Assert.True(Gui.frames.questInfoVillage.IsShown);
+    }
+
+    [Fact]
+    public void ASeasonalQuestWhoseSquareIsGoneStillEnds()
+    {
+        Play.ToVillage();
+        GameServer.Account account = Play.Account();
+        SeasonalSquareAfterRestart(account, 10);
+        lock (Play.Server.Lock)
+        {
+            account.Buildings.RemoveAll(b => b.id == 8001);
+            ServerQuest("seasonal_harvest")["ending_at"] = GameServer.Server.Time(GameServer.Server.Now.AddSeconds(3));
+        }
+        Singleton<SceneLoadingManager>.Instance.RestartGame();
+        Play.Until(() => GameHost.VillagesLoaded == 3 && Quests.CurrentSeasonalQuest != null, 30);
+        int id = Quests.CurrentSeasonalQuest.ServerData.id;
+
+        Play.Until(() => Gui.frames.seasonalQuestFinal.IsShown);
+        Gui.frames.seasonalQuestFinal.acceptButton.onClick.Invoke();
+        Play.Until(() => Quests.GetQuest(id) == null);
     }
 }

@@ -303,6 +303,8 @@ public class SocialTests
         Assert.Equal(1, inventory["bun"]);
         Assert.Equal(soft + 30, inventory["soft"]);
         Assert.True(Frames.confirmationDialoge.IsShown);
+        // the same request can't be accepted twice
+        Assert.False(bun.GetComponent<Button>().interactable);
     }
 
     [Fact]
