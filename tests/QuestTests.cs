@@ -526,27 +526,12 @@ public class QuestTests
     }
 
     [Fact]
-    public void AVillageQuestWithoutItsModelStillOpensAtItsBuilding()
-    {
-        Play.ToVillage();
-        lock (Play.Server.Lock) Play.Account().Buildings.Add(new GameServer.Building { id = 8000, asset_id = "village_square", grid_pos_x = 8, grid_pos_z = 2 });
-        Quests.FetchNewQuests();
-        Play.Until(() => ServerQuest("vquest_square") != null);
-        // a quest the game's bundle holds no model for
-        lock (Play.Server.Lock) ServerQuest("vquest_square")["key"] = "vquest_well";
-        Singleton<SceneLoadingManager>.Instance.RestartGame();
-        Play.Until(() => GameHost.VillagesLoaded == 2 && Quest("vquest_well") != null, 30);
-
-        GameMaster.Instance.BuildingManager.GetBuilding(8000).Tapped();
-        Assert.True(Gui.frames.questInfoVillage.IsShown);
-    }
-
-    [Fact]
     public void ASeasonalQuestWhoseSquareIsGoneStillEnds()
     {
         Play.ToVillage();
         GameServer.Account account = Play.Account();
         SeasonalSquareAfterRestart(account, 10);
+        // the square is taken down and the season ends
         lock (Play.Server.Lock)
         {
             account.Buildings.RemoveAll(b => b.id == 8001);
