@@ -125,10 +125,11 @@ public class ProductionTests
         Play.ToVillage();
         GameServer.Account account = Play.Account();
         int soft = Master.Inventory["soft"], hard = Master.Inventory["hard"];
-        bool paid = false;
+        bool paid = false, sent = false;
         InventoryPayment payment = new InventoryPayment();
         payment.giveRequirements = new List<BalancingRequirement> { new BalancingRequirement { reference = "soft", amount = soft + 25 } };
         payment.positiveAction = () => paid = true;
+        payment.serverAction = () => sent = true;
 
         payment.Execute();
         Play.Until(() => Frames.confirmationDialoge.IsShown);
@@ -136,6 +137,7 @@ public class ProductionTests
 
         // 25 soft short: max(2, ceil(25 / 10)) = 3 hard buy ceil(3 * 10) = 30 soft.
         Play.Until(() => paid);
+        Assert.True(sent);
         Assert.Equal(5, Master.Inventory["soft"]);
         Assert.Equal(hard - 3, Master.Inventory["hard"]);
         Assert.Equal(hard - 3, account["hard"]);
@@ -276,6 +278,63 @@ public class ProductionTests
         Assert.Equal(wheat + 1, Master.Inventory["wheat"]);
         Play.Until(() => account.AutomatedProcess == null);
         Assert.Equal(wheat + 1, account["wheat"]);
+    }
+
+    /// <summary>The village loaded again at level 2 with the mayor slot's wheat on the farm ended before the load.</summary>
+    static GameServer.Account ToVillageWithEndedMayorWheat()
+    {
+        return ToVillageAtLevel2(a =>
+        {
+            a.AutomatedUnlock = System.DateTime.UtcNow.AddDays(1);
+            a.AutomatedProcess = new GameServer.Process { id = 90003, placed_object_id = a.Buildings.First(b => b.asset_id == "farm").id, slot_id = 1, asset_id = "wheat", production_ending_at = System.DateTime.UtcNow.AddSeconds(-10) };
+        });
+    }
+
+    [Fact]
+    public void AMayorWheatEndedBeforeTheLoadIsCollectedByATapAndTheNextLoadsFinish()
+    {
+        GameServer.Account account = ToVillageWithEndedMayorWheat();
+        int wheat = Master.Inventory["wheat"];
+        Building("farm").Tapped();
+        Play.Until(() => account.AutomatedProcess == null);
+        Assert.Equal(wheat + 1, Master.Inventory["wheat"]);
+
+        Master.GameStateManager.VisitPlayer(Play.Server.Accounts.Values.First(a => a.Username == "Anna").Id);
+        Play.Until(() => GameHost.VillagesLoaded == 3, 30);
+        Assert.True(GameHost.Press("HomeButton"));
+        Play.Until(() => GameHost.VillagesLoaded == 4, 30);
+        Play.Frames(0.1);
+        Assert.True(Master.InputManager.enabled);
+    }
+
+    [Fact]
+    public void AnUnboostedMayorCollectThatFailsGivesNoHard()
+    {
+        ToVillageWithEndedMayorWheat();
+        int hard = Master.Inventory["hard"];
+        Play.Server.Unavailable = true;
+
+        Building("farm").Tapped();
+
+        Play.Frames(0.5);
+        Assert.Equal(hard, Master.Inventory["hard"]);
+    }
+
+    [Fact]
+    public void AServerInventoryAboveTheCapacityIsKeptAndStillSpent()
+    {
+        GameServer.Account account = ToVillageAtLevel2(a => a.Buildings.Add(new GameServer.Building { id = 8002, asset_id = "mill", grid_pos_x = 8, grid_pos_z = 2 }));
+        // capacity 200 comes before wheat
+        account["wheat"] = 250;
+        Master.Inventory.ResyncWithServer();
+        Play.Frames(0.5);
+        Assert.Equal(250, Master.Inventory["wheat"]);
+
+        Building("mill").Tapped();
+        DragGood("flour", ProductionWindow.ProductionSlots[0]);
+
+        Assert.Equal(248, Master.Inventory["wheat"]);
+        Assert.False(Frames.confirmationDialoge.IsShown);
     }
 
     [Fact]

@@ -160,14 +160,18 @@ public class MayorSlot_State_Producing : MayorSlotState {
         } else {
             // The building is not loaded yet, so registration waits for "loadingFinished"; it is
             // skipped when another player's town is shown, since the building then is not ours.
-            Messenger.AddListener("loadingFinished", () => {
+            // It runs once, on the first load of our own town.
+            Action registerOnLoad = null;
+            registerOnLoad = () => {
                 if (this != null && GameMaster.Instance.ServerController.IsAtOwnPlayer){
+                    Messenger.RemoveListener("loadingFinished", registerOnLoad);
                     if (productionProcess.GetBuildingController() != null) {
                         productionProcess.GetBuildingController().RegisterMayorSlotProcess(productionProcess);
                         productionProcess.Update();
                     }
                 }
-            });
+            };
+            Messenger.AddListener("loadingFinished", registerOnLoad);
         }
 
         mayorSlot.productionSlot.UpdateDisplay(productionProcess.Good);
@@ -249,18 +253,23 @@ public class MayorSlot_State_Producing : MayorSlotState {
             prodBuilding.InjectProductionReward(e);
             prodBuilding.OnBuildingTapped += CollectCurrentProcessOnTap;
         } else if (GameMaster.Instance.ServerController.IsAtOwnPlayer) {
-            // Or in may not be loaded yet...
-            Messenger.AddListener("loadingFinished", () => {
-                productionProcess.GetBuildingController().InjectProductionReward(e);
-                productionProcess.GetBuildingController().OnBuildingTapped += () => CollectCurrentProcess(e.WasBoosted);
-            });
+            // Or in may not be loaded yet... then the reward is injected once, on the next load.
+            Action injectOnLoad = null;
+            injectOnLoad = () => {
+                Messenger.RemoveListener("loadingFinished", injectOnLoad);
+                e.FinishedProcess.GetBuildingController().InjectProductionReward(e);
+                e.FinishedProcess.GetBuildingController().OnBuildingTapped += CollectCurrentProcessOnTap;
+            };
+            Messenger.AddListener("loadingFinished", injectOnLoad);
         }
 
         if (e.WasBoosted) {
             Messenger.Broadcast("boosted");
             // Collect will call the OnProcessActuallyCollected delegate, it will set the state to MayorSlot_State_Ready so we don't have to do it always from here
             CollectCurrentProcess(e.WasBoosted);
-            productionProcess.GetBuildingController().CollectAllGoods(true, true);
+            if (prodBuilding != null) {
+                prodBuilding.CollectAllGoods(true, true);
+            }
         } else {
             // When not boosted we wait in the ready state until the players collects, because for the boosting we always use CollectAllGoods when the timer is done
             Messenger.Broadcast("production_finished");
@@ -323,14 +332,16 @@ public class MayorSlot_State_Producing : MayorSlotState {
             productionProcess = null;
             OnProcessActuallyCollected?.Invoke();
         };
-        // On failure, the goods are handed to the player through the building, the boost cost is
+        // On failure, the goods are handed to the player through the building, a boost's cost is
         // refunded in "hard" currency, the first EARN reward is taken back, and the slot is
         // reloaded from the server.
         collectMayorProdRequest.negativeAction += (response) => {
             Debug.Log($"Could not collect automated Process(id: {mayorSlot.mayorSlotServerData.id}, asset_id: {mayorSlot.mayorSlotServerData.asset_id}) on server!");
             productionProcess.GetBuildingController().CollectMayorSlotCollectable(); // returns the process Goods to the player because we could not receive it properly
             mayorSlot.GetCurrentAutomatedProcessFromServer();
-            GameMaster.Instance.Inventory.Add(new BalancingRequirement() { amount = productionProcess.BoostCost, reference = "hard" });
+            if (wasBoosted) {
+                GameMaster.Instance.Inventory.Add(new BalancingRequirement() { amount = productionProcess.BoostCost, reference = "hard" });
+            }
             GameMaster.Instance.Inventory.Add(new BalancingRequirement() { amount = -productionProcess.Good.actions["EARN"][0].amount, reference = productionProcess.Good.actions["EARN"][0].reference }); // Remove the Rospos we just gave the player
         };
         collectMayorProdRequest.Send();
