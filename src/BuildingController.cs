@@ -437,8 +437,6 @@ public class BuildingController : MonoBehaviour
         if (IsUnderConstruction) return;
         InventoryPayment payment = new InventoryPayment();
 
-        IsUpgrading = isUpgrade;
-
         if (isUpgrade)
         {
             // An upgrade pays the requirements of the target level, which is the current level
@@ -455,6 +453,8 @@ public class BuildingController : MonoBehaviour
         payment.headerText = GameMaster.Instance.LocaManager.GetLocalisedString("gui", isUpgrade ? "dialoge_payment_upgrade_header" : "dialoge_payment_construction_header");
         payment.positiveAction = () =>
         {
+            // Set only once paid, so a cancelled upgrade leaves the building as it was.
+            IsUpgrading = isUpgrade;
             PlaceLocally(level, isUpgrade);
             Singleton<GUIController>.Instance.HideCurrentFrame();
         };
@@ -1205,12 +1205,13 @@ public class BuildingController : MonoBehaviour
                 animator.SetTrigger("TAPPED");
             }
 
-            bool collected = ClientCollectAllGoods();
-
+            // Checked before the client collect, which clears the list.
             if (collectables.Count == 1 && collectables[0].IsAutomatedProductionCollectable)
             {
                 collectOnlyLocal = true;
             }
+
+            bool collected = ClientCollectAllGoods();
 
             // A collect refused for storage is not sent; a paid boost is.
             if (!collectOnlyLocal && (collected || wasBoosted))

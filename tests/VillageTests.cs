@@ -345,6 +345,23 @@ public class VillageTests
         Assert.Equal(xp + 20, Play.Account()["xp"]);
     }
 
+    [Fact]
+    public void ACancelledUpgradeLeavesTheFarmFreeToRemove()
+    {
+        Play.ToVillage();
+        ServerInventory("lvl", 2);
+        BuildingController farm = First("farm");
+
+        Tap(farm);
+        Frames.buildingProductionWindow.UpgradeButton.GetComponentInChildren<UnityEngine.UI.Button>().onClick.Invoke();
+        Assert.True(GameHost.Press("NoButton"));
+        Assert.False(farm.IsUpgrading);
+
+        LongPress(farm);
+        Assert.True(GameHost.Press("RemoveButton"));
+        Assert.True(Frames.confirmationDialoge.YesButton.gameObject.activeSelf);
+    }
+
     // payment
     [Fact]
     public void MissingSoftIsBoughtWithHardBeforeThePlacement()
