@@ -11,6 +11,7 @@ using UnityEngine.Events;
 public class InventoryController : IDictionary<string, int>
 {
     private Dictionary<string, int> _dictionary;
+    private bool filling;
 
     public InventoryController(Dictionary<string, BalancingItem> balancingData)
     {
@@ -18,16 +19,18 @@ public class InventoryController : IDictionary<string, int>
     }
 
     /// <summary>
-    /// Running sum of changes to items visible in the inventory. Remove and Clear do not change it.
+    /// Running sum of changes to items visible in the inventory; Remove and Clear take theirs off.
     /// </summary>
     public int StorageCount { get; private set; }
 
     /// <summary>
-    /// Rebuilds the counts from scratch. It resets StorageCount first so Add can refill it.
+    /// Rebuilds the counts from scratch. It resets StorageCount first so Add can refill it; the
+    /// server's counts are taken whole, even above the capacity.
     /// </summary>
     private void Fill(Dictionary<string, BalancingItem> balancingData)
     {
         StorageCount = 0;
+        filling = true;
 
         _dictionary = new Dictionary<string, int>();
 
@@ -38,11 +41,11 @@ public class InventoryController : IDictionary<string, int>
             // binds tighter than ||, so any positive amount is always added.
             if (item.Value.amount > 0 || GameMaster.Instance.Balancing.asset_ids.TryGetValue(item.Value.asset_id, out asset) && asset.stays_in_inventory)
             {
-                // Goes through Add, so storage is checked in dictionary order. If capacity is
-                // loaded after some visible items, those items are not checked against it.
+                // Goes through Add, which counts the storage but refuses nothing while filling.
                 Add(item.Key, item.Value.amount);
             }
         }
+        filling = false;
     }
 
     #region IDictionary
@@ -136,10 +139,11 @@ public class InventoryController : IDictionary<string, int>
     }
 
     /// <summary>
-    /// Goes straight to the dictionary: no storage adjustment and no broadcast.
+    /// Frees the entry's storage; no broadcast.
     /// </summary>
     public bool Remove(string key)
     {
+        TryAddStorage(key, -this[key]);
         return _dictionary.Remove(key);
     }
 
@@ -156,6 +160,7 @@ public class InventoryController : IDictionary<string, int>
     public void Clear()
     {
         _dictionary.Clear();
+        StorageCount = 0;
     }
 
     public bool Contains(KeyValuePair<string, int> item)
@@ -173,7 +178,7 @@ public class InventoryController : IDictionary<string, int>
     /// </summary>
     public bool Remove(KeyValuePair<string, int> item)
     {
-        return _dictionary.Remove(item.Key);
+        return Remove(item.Key);
     }
 
     public IEnumerator<KeyValuePair<string, int>> GetEnumerator()
@@ -446,17 +451,17 @@ public class InventoryController : IDictionary<string, int>
     }
 
     /// <summary>
-    /// Only assets visible in the inventory count toward storage. Without a capacity entry every
-    /// change passes. With capacity 100, stored 90 and change 15, 100-90-15 is below 0, so the
-    /// change is refused.
+    /// Only assets visible in the inventory count toward storage. Without a capacity entry, while
+    /// filling, or for a change that frees space, every change passes. With capacity 100, stored 90
+    /// and change 15, 100-90-15 is below 0, so the change is refused.
     /// </summary>
     private bool TryAddStorage(string key, int change)
     {
         BalancingAsset asset;
         if (GameMaster.Instance.Balancing.asset_ids.TryGetValue(key, out asset) && asset.visible_in_inventory)
         {
-            // A negative change always passes as long as the count is not already over capacity.
-            if (!ContainsKey(GlobalNames.Balancing.Reference.Capacity) || this[GlobalNames.Balancing.Reference.Capacity] - StorageCount - change >= 0)
+            // A negative change always passes, even while the count is over capacity.
+            if (filling || change <= 0 || !ContainsKey(GlobalNames.Balancing.Reference.Capacity) || this[GlobalNames.Balancing.Reference.Capacity] - StorageCount - change >= 0)
             {
                 StorageCount += change;
                 return true;

@@ -41,6 +41,8 @@ public class InventoryPayment {
         foreach (BalancingRequirement r in giveRequirements) {
             BalancingAsset giveRequirementAsset;
             if (GameMaster.Instance.Balancing.asset_ids.TryGetValue(r.reference, out giveRequirementAsset)) {
+                if (requirementsString != string.Empty)
+                    requirementsString += ", ";
                 requirementsString += r.amount + " " + GameMaster.Instance.LocaManager.GetLocalisedString("goods", r.reference);
             }
         }
@@ -139,7 +141,7 @@ public class InventoryPayment {
                     BalancingRequirement softRequirement = new BalancingRequirement { amount = GermanTownHelper.GetSoftFromHard(calculatedHardRequirement.amount), reference = "soft" };
                     GameMaster.Instance.Inventory.ExecuteRequirement(softRequirement, false);
                     GameMaster.Instance.Inventory.ExecuteRequirement(calculatedHardRequirement, true);
-                    GameMaster.Instance.Inventory.ExecuteRequirements(giveRequirements, true);
+                    ExecutePaymentServerAndLocal(giveRequirements);
                     if (OnSpentHardForSoftAction != null) {
                         OnSpentHardForSoftAction.Invoke(calculatedHardRequirement.amount);
                     }
