@@ -160,11 +160,13 @@ public class MayorSlot_State_Producing : MayorSlotState {
         } else {
             // The building is not loaded yet, so registration waits for "loadingFinished"; it is
             // skipped when another player's town is shown, since the building then is not ours.
-            // It runs once, on the first load of our own town.
+            // Each load of our town builds the building anew, so it registers again until the
+            // process is collected; then it is removed.
             Action registerOnLoad = null;
             registerOnLoad = () => {
-                if (this != null && GameMaster.Instance.ServerController.IsAtOwnPlayer){
+                if (productionProcess == null) {
                     Messenger.RemoveListener("loadingFinished", registerOnLoad);
+                } else if (this != null && GameMaster.Instance.ServerController.IsAtOwnPlayer){
                     if (productionProcess.GetBuildingController() != null) {
                         productionProcess.GetBuildingController().RegisterMayorSlotProcess(productionProcess);
                         productionProcess.Update();
@@ -253,12 +255,16 @@ public class MayorSlot_State_Producing : MayorSlotState {
             prodBuilding.InjectProductionReward(e);
             prodBuilding.OnBuildingTapped += CollectCurrentProcessOnTap;
         } else if (GameMaster.Instance.ServerController.IsAtOwnPlayer) {
-            // Or in may not be loaded yet... then the reward is injected once, on the next load.
+            // Or in may not be loaded yet... then each load of our town injects it into the building
+            // built anew, until the process is collected; then the listener is removed.
             Action injectOnLoad = null;
             injectOnLoad = () => {
-                Messenger.RemoveListener("loadingFinished", injectOnLoad);
-                e.FinishedProcess.GetBuildingController().InjectProductionReward(e);
-                e.FinishedProcess.GetBuildingController().OnBuildingTapped += CollectCurrentProcessOnTap;
+                if (productionProcess == null) {
+                    Messenger.RemoveListener("loadingFinished", injectOnLoad);
+                } else if (GameMaster.Instance.ServerController.IsAtOwnPlayer) {
+                    productionProcess.GetBuildingController().InjectProductionReward(e);
+                    productionProcess.GetBuildingController().OnBuildingTapped += CollectCurrentProcessOnTap;
+                }
             };
             Messenger.AddListener("loadingFinished", injectOnLoad);
         }
