@@ -160,14 +160,20 @@ public class MayorSlot_State_Producing : MayorSlotState {
         } else {
             // The building is not loaded yet, so registration waits for "loadingFinished"; it is
             // skipped when another player's town is shown, since the building then is not ours.
-            Messenger.AddListener("loadingFinished", () => {
-                if (this != null && GameMaster.Instance.ServerController.IsAtOwnPlayer){
+            // Each load of our town builds the building anew, so it registers again until the
+            // process is collected; then it is removed.
+            Action registerOnLoad = null;
+            registerOnLoad = () => {
+                if (productionProcess == null) {
+                    Messenger.RemoveListener("loadingFinished", registerOnLoad);
+                } else if (this != null && GameMaster.Instance.ServerController.IsAtOwnPlayer){
                     if (productionProcess.GetBuildingController() != null) {
                         productionProcess.GetBuildingController().RegisterMayorSlotProcess(productionProcess);
                         productionProcess.Update();
                     }
                 }
-            });
+            };
+            Messenger.AddListener("loadingFinished", registerOnLoad);
         }
 
         mayorSlot.productionSlot.UpdateDisplay(productionProcess.Good);
@@ -249,18 +255,27 @@ public class MayorSlot_State_Producing : MayorSlotState {
             prodBuilding.InjectProductionReward(e);
             prodBuilding.OnBuildingTapped += CollectCurrentProcessOnTap;
         } else if (GameMaster.Instance.ServerController.IsAtOwnPlayer) {
-            // Or in may not be loaded yet...
-            Messenger.AddListener("loadingFinished", () => {
-                productionProcess.GetBuildingController().InjectProductionReward(e);
-                productionProcess.GetBuildingController().OnBuildingTapped += () => CollectCurrentProcess(e.WasBoosted);
-            });
+            // Or in may not be loaded yet... then each load of our town injects it into the building
+            // built anew, until the process is collected; then the listener is removed.
+            Action injectOnLoad = null;
+            injectOnLoad = () => {
+                if (productionProcess == null) {
+                    Messenger.RemoveListener("loadingFinished", injectOnLoad);
+                } else if (GameMaster.Instance.ServerController.IsAtOwnPlayer) {
+                    productionProcess.GetBuildingController().InjectProductionReward(e);
+                    productionProcess.GetBuildingController().OnBuildingTapped += CollectCurrentProcessOnTap;
+                }
+            };
+            Messenger.AddListener("loadingFinished", injectOnLoad);
         }
 
         if (e.WasBoosted) {
             Messenger.Broadcast("boosted");
             // Collect will call the OnProcessActuallyCollected delegate, it will set the state to MayorSlot_State_Ready so we don't have to do it always from here
             CollectCurrentProcess(e.WasBoosted);
-            productionProcess.GetBuildingController().CollectAllGoods(true, true);
+            if (prodBuilding != null) {
+                prodBuilding.CollectAllGoods(true, true);
+            }
         } else {
             // When not boosted we wait in the ready state until the players collects, because for the boosting we always use CollectAllGoods when the timer is done
             Messenger.Broadcast("production_finished");
@@ -323,14 +338,16 @@ public class MayorSlot_State_Producing : MayorSlotState {
             productionProcess = null;
             OnProcessActuallyCollected?.Invoke();
         };
-        // On failure, the goods are handed to the player through the building, the boost cost is
+        // On failure, the goods are handed to the player through the building, a boost's cost is
         // refunded in "hard" currency, the first EARN reward is taken back, and the slot is
         // reloaded from the server.
         collectMayorProdRequest.negativeAction += (response) => {
             Debug.Log($"Could not collect automated Process(id: {mayorSlot.mayorSlotServerData.id}, asset_id: {mayorSlot.mayorSlotServerData.asset_id}) on server!");
             productionProcess.GetBuildingController().CollectMayorSlotCollectable(); // returns the process Goods to the player because we could not receive it properly
             mayorSlot.GetCurrentAutomatedProcessFromServer();
-            GameMaster.Instance.Inventory.Add(new BalancingRequirement() { amount = productionProcess.BoostCost, reference = "hard" });
+            if (wasBoosted) {
+                GameMaster.Instance.Inventory.Add(new BalancingRequirement() { amount = productionProcess.BoostCost, reference = "hard" });
+            }
             GameMaster.Instance.Inventory.Add(new BalancingRequirement() { amount = -productionProcess.Good.actions["EARN"][0].amount, reference = productionProcess.Good.actions["EARN"][0].reference }); // Remove the Rospos we just gave the player
         };
         collectMayorProdRequest.Send();
