@@ -45,12 +45,13 @@ public class BasicHoldDownHandler : Selectable
 
   /// <summary>
   /// CheckHoldDown runs later through Invoke; if the press has been released or force-unpressed by
-  /// then, no HoldDown fires.
+  /// then, no HoldDown fires. A new press cancels the check of the one before.
   /// </summary>
   public virtual void OnHoldDown(Vector3 pointerPosition)
   {
     this.isPressed = true;
 
+    this.CancelInvoke("CheckHoldDown");
     this.Invoke("CheckHoldDown", this.HoldDownTime);
   }
 

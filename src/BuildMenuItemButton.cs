@@ -95,9 +95,9 @@ public class BuildMenuItemButton : Button, IInitializePotentialDragHandler, IBeg
   private void Instantiate3DBuilding()
   {
     this.draggingInside = false;
-    this.StopDragging();
 
     GameMaster.Instance.ConstructionManager.StartConstruction(this.buildingData, base.transform.position);
+    this.StopDragging();
     GUIController.Instance.HideCurrentFrame();
   }
 

@@ -29,11 +29,9 @@ public class GridController : MonoBehaviour
         tileCountZHalf = tileCountZ / 2;
 
         tiles = new GridTile[tileCountX * tileCountZ];
-        // The upper bound stops one short of half-1, so the last row and column stay null and
-        // count as off-grid.
-        for (int z = -tileCountZHalf; z < tileCountZHalf-1; z++)
+        for (int z = -tileCountZHalf; z < tileCountZHalf; z++)
         {
-            for (int x = -tileCountXHalf; x < tileCountXHalf-1; x++)
+            for (int x = -tileCountXHalf; x < tileCountXHalf; x++)
             {
                 // Rows and columns are keyed by signed coordinates, so the dictionaries must
                 // contain keys from -half upwards.

@@ -14,7 +14,7 @@ public class InputManager : CachedMonoBehaviour
     bool _isDragging = false;
 
     /// <summary>
-    /// Set only when a drag starts on an IDragable; stays until overwritten by the next drag start.
+    /// Set only when a drag starts on an IDragable; cleared when the finger is lifted.
     /// </summary>
     IDragable draggedObject; // Reference to the object that is being dragged
     
@@ -212,6 +212,7 @@ public class InputManager : CachedMonoBehaviour
         // they never stay stuck when input is off.
         CachedSingleton<CameraController>.Instance.HandlePanCompleted();
         IsDragging = false;
+        draggedObject = null;
         // Here we Stop dragging
         GameMaster.Instance.ConstructionManager.HandlePanCompleted();
 

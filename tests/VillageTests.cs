@@ -23,8 +23,9 @@ public class VillageTests
         return ScreenOf(tile.Position3D() + new Vector3(0.3f, 0, 0.2f));
     }
 
-    // A point on the building's top that no villager, flower or other building covers, as the player would pick.
-    static Vector2 FreeSpotOn(BuildingController building)
+    // A point on the building's top that no villager, flower or other building covers, as the player would pick;
+    // also the points a slide pixels above and below it.
+    static Vector2 FreeSpotOn(BuildingController building, float slide = 0)
     {
         Bounds box = building.GetComponent<BoxCollider>().bounds;
         for (float f = 0.5f; f > 0; f -= 0.1f)
@@ -32,8 +33,7 @@ public class VillageTests
             foreach (Vector3 corner in new[] { Vector3.zero, new Vector3(-1, 0, -1), new Vector3(1, 0, 1), new Vector3(-1, 0, 1), new Vector3(1, 0, -1) })
             {
                 Vector2 spot = ScreenOf(box.center + Vector3.Scale(box.extents, corner) * (0.9f - f) + Vector3.up * box.extents.y);
-                Ray ray = CachedSingleton<CameraController>.Instance.cam.ScreenPointToRay(spot);
-                if (Physics.RaycastAll(ray, 100f, 1 << LayerMask.NameToLayer("Tapable")).All(hit => hit.collider.gameObject == building.gameObject))
+                if (new[] { -slide, 0, slide }.All(dy => OnlyOn(building, spot + new Vector2(0, dy))))
                 {
                     return spot;
                 }
@@ -41,6 +41,13 @@ public class VillageTests
         }
         Assert.Fail("no free spot on " + building.name);
         return Vector2.zero;
+    }
+
+    static bool OnlyOn(BuildingController building, Vector2 point)
+    {
+        Ray ray = CachedSingleton<CameraController>.Instance.cam.ScreenPointToRay(point);
+        RaycastHit[] hits = Physics.RaycastAll(ray, 100f, 1 << LayerMask.NameToLayer("Tapable"));
+        return hits.Length > 0 && hits.All(hit => hit.collider.gameObject == building.gameObject);
     }
 
     /// <summary>The player's finger goes down on the building and up again.</summary>
@@ -130,6 +137,15 @@ public class VillageTests
         Assert.Equal("1/3", menu.description.amountText.text);
         hold.OnPointerUp(new PointerEventData(EventSystem.current));
         Assert.False(menu.description.IsShown);
+        // a short press, then a new one: the hold counts from the new press
+        hold.OnPointerDown(new PointerEventData(EventSystem.current));
+        hold.OnPointerUp(new PointerEventData(EventSystem.current));
+        Play.Frames(0.25);
+        hold.OnPointerDown(new PointerEventData(EventSystem.current));
+        Play.Frames(0.1);
+        Assert.False(menu.description.IsShown);
+        Play.Until(() => menu.description.IsShown);
+        hold.OnPointerUp(new PointerEventData(EventSystem.current));
 
         menu._categoryTabs[GlobalNames.Buildings.Category.deco_buildings].ToggleComponent.isOn = true;
         Assert.Equal(3, menu.currentItemCount);
@@ -157,6 +173,21 @@ public class VillageTests
         Assert.Equal(2, onServer.grid_pos_x);
         Assert.Equal(8, onServer.grid_pos_z);
         Assert.Equal(soft - 40, Play.Account()["soft"]);
+    }
+
+    [Fact]
+    public void TheGhostStartsUnderTheLiftedItemAndTheGridsLastTilesTakeIt()
+    {
+        Play.ToVillage();
+        Vector2 finger = LiftFromBuildMenu("fountain", GlobalNames.Buildings.Category.deco_buildings);
+        // the lifted item kept its distance to the finger, which pressed it at 300, 100
+        Vector2 rest = Frames.buildMenuDrawer.GetItemInCurrentCategory("fountain").itemButton.transform.position;
+        BuildingController ghost = Object.FindObjectsOfType<BuildingController>().Single(b => b.BalancingData.Asset_id == "fountain");
+        Assert.True(Vector2.Distance(rest + finger - new Vector2(300, 100), ScreenOf(ghost.transform.position)) < 1);
+
+        DragTo(finger, new GridDimension(10, 10));
+        Assert.Equal(new GridDimension(10, 10).Position3D(), First("fountain").transform.position);
+        Assert.True(GameMaster.Instance.Grid.GetTileForPos(11, 11).occupied);
     }
 
     [Fact]
@@ -188,6 +219,36 @@ public class VillageTests
 
         Assert.True(Frames.buildingProductionWindow.IsShown);
         Assert.Same(farm, Frames.buildingProductionWindow.FocusedBuilding);
+    }
+
+    /// <summary>The finger goes down on the building, slides a little over it and is lifted.</summary>
+    static void SlidingTap(BuildingController building)
+    {
+        Vector2 spot = FreeSpotOn(building, 26);
+        LeanFinger finger = new LeanFinger(0, spot - new Vector2(0, 26));
+        LeanTouch.RaiseFingerDown(finger);
+        LeanTouch.RaiseFingerDrag(finger, spot);
+        LeanTouch.RaiseFingerDrag(finger, spot + new Vector2(0, 26));
+        LeanTouch.RaiseFingerUp(finger);
+    }
+
+    [Fact]
+    public void ASlidingTapStillOpensTheTownHallAfterAPanOnOpenGround()
+    {
+        Play.ToVillage();
+        SlidingTap(First("town_hall"));
+        Assert.True(Frames.townhallWindow.IsShown);
+        Assert.True(GameHost.Press("backgroundCloseButton"));
+        Play.Frames(1);
+
+        LeanFinger pan = new LeanFinger(0, new Vector2(40, 40));
+        LeanTouch.RaiseFingerDown(pan);
+        LeanTouch.RaiseFingerDrag(pan, new Vector2(40, 100));
+        LeanTouch.RaiseFingerDrag(pan, new Vector2(40, 160));
+        LeanTouch.RaiseFingerUp(pan);
+
+        SlidingTap(First("town_hall"));
+        Assert.True(Frames.townhallWindow.IsShown);
     }
 
     // V3
