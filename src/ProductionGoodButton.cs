@@ -71,7 +71,7 @@ public class ProductionGoodButton : Selectable, IEventSystemHandler, IBeginDragH
 	public void OnBeginDrag(PointerEventData eventData) {
 		if(interactable && ButtonComponent.interactable) {
 			// Disabling the button stops further drags starting until the drop is handled in
-			// SynthOnEndDrag.
+			// SynthOnEndDrag, or until the slide to the slot ends.
 			ButtonComponent.interactable = false;
 			// Redirects the event system so later drag events for this pointer go to the dragger
 			// instead of this button.
@@ -137,9 +137,12 @@ public class ProductionGoodButton : Selectable, IEventSystemHandler, IBeginDragH
 			// On success the icon slides to the chosen slot and only then resets and shows the
 			// good there.
 			if(BuildingContextWindow.TryStartProductionLocally(goodData, out slot, false)) {
+				// No new drag may take the icon before its slide ends.
+				ButtonComponent.interactable = false;
 				var ani = ItemAnimator.CreateStraightAnimation(dragger.gameObject, slot.transform.position, slideToSlotAnimationSpeed, GoEaseType.Linear);
 				ani.setOnCompleteHandler((AbstractGoTween tween) => {
 					this.dragger.ResetPosition();
+					ButtonComponent.interactable = interactable;
 					slot.UpdateDisplay(goodData);
 				});
 				ani.play();

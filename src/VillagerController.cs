@@ -72,7 +72,10 @@ public class VillagerController : Villager
                 currentCo = StartCoroutine(StateIdleCo());
                 break;
             case State.WALK:
-                currentCo = StartCoroutine(StateWalkCo());
+                // A walk that ends before its first yield has already set IDLE and its coroutine.
+                Coroutine walkCo = StartCoroutine(StateWalkCo());
+                if (currentState == State.WALK)
+                    currentCo = walkCo;
                 break;
             case State.GREET:
                 currentCo = StartCoroutine(StateGreetCo());

@@ -74,6 +74,29 @@ public class ProductionTests
     }
 
     [Fact]
+    public void ADragWhileTheGoodSlidesToItsSlotLeavesTheIconInItsPlace()
+    {
+        OpenFarm();
+        ProductionGoodButton wheat = ProductionWindow.GetButtonForProduct("wheat");
+        ProductionGoodDragger icon = wheat.GetComponentInChildren<ProductionGoodDragger>(true);
+        Transform home = icon.transform.parent;
+        DragGood("wheat", ProductionWindow.ProductionSlots[0]);
+
+        // a new drag at once, dropped beside the slots
+        UnityEngine.EventSystems.PointerEventData drag = new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(-500, -500) };
+        wheat.OnBeginDrag(drag);
+        Play.Frames(0.5);
+        wheat.OnEndDrag(drag);
+        Assert.Same(home, icon.transform.parent);
+        Assert.False(icon.gameObject.activeSelf);
+        // once the slide has ended, a drag takes the icon again
+        wheat.OnBeginDrag(drag);
+        Assert.True(icon.gameObject.activeSelf);
+        wheat.OnEndDrag(drag);
+        Assert.Same(home, icon.transform.parent);
+    }
+
+    [Fact]
     public void StartingAProductionSpendsItsInputGoods()
     {
         GameServer.Account account = ToVillageAtLevel2(a => a.Buildings.Add(new GameServer.Building { id = 8002, asset_id = "mill", grid_pos_x = 8, grid_pos_z = 2 }));
@@ -398,16 +421,39 @@ public class ProductionTests
         Assert.Equal(2, villagers.Count);
         VillagerController villager = villagers[0];
         Vector3 position = villager.transform.position;
-        Vector3 screen = CachedSingleton<CameraController>.Instance.cam.WorldToScreenPoint(villager.GetComponent<Collider>().bounds.center);
-        Lean.LeanFinger finger = new Lean.LeanFinger(0, new Vector2(screen.x, screen.y));
-        Lean.LeanTouch.RaiseFingerDown(finger);
-        Lean.LeanTouch.RaiseFingerUp(finger);
+        TapVillager(villager);
 
         Assert.Equal(VillagerController.State.GREET, villager.currentState);
         Play.Until(() => greeted != null);
         Assert.Equal(villager.isMale ? "male" : "female", greeted);
         // After the greet it walks on to a building (or idles first when already there).
         Play.Until(() => Vector3.Distance(position, villager.transform.position) > 0.5f, 20);
+    }
+
+    static void TapVillager(VillagerController villager)
+    {
+        Vector3 screen = CachedSingleton<CameraController>.Instance.cam.WorldToScreenPoint(villager.GetComponent<Collider>().bounds.center);
+        Lean.LeanFinger finger = new Lean.LeanFinger(0, new Vector2(screen.x, screen.y));
+        Lean.LeanTouch.RaiseFingerDown(finger);
+        Lean.LeanTouch.RaiseFingerUp(finger);
+    }
+
+    [Fact]
+    public void EachGreetLastsItsTimeWhenTheWalksAfterItEndAtOnce()
+    {
+        Play.ToVillage();
+        VillagerController villager = Master.VillagerManager.villagers[0];
+        // the villager stands where it walks to, so each walk ends at once and it idles
+        villager.GetComponent<UnityEngine.AI.NavMeshAgent>().stoppingDistance = 1000;
+        for (int i = 0; i < 6; i++)
+        {
+            TapVillager(villager);
+            Assert.Equal(VillagerController.State.GREET, villager.currentState);
+            float start = Time.time;
+            Play.Until(() => villager.currentState != VillagerController.State.GREET);
+            Assert.True(Time.time - start >= 2.5f, "greet cut short");
+            Assert.Equal(VillagerController.State.IDLE, villager.currentState);
+        }
     }
 
     [Fact]
