@@ -5,8 +5,8 @@ public static class GermanTownHelper
 {
 
     /// <summary>
-    /// Cost of the good's production time plus the cost of each ingredient times its amount. The
-    /// cap is only checked before each ingredient is added, so the total can go past maxHard.
+    /// Cost of the good's production time plus the cost of each ingredient times its amount, cut
+    /// at maxHard.
     /// </summary>
     public static int GetHardCostFromGood(Producable good)
     {
@@ -41,6 +41,7 @@ public static class GermanTownHelper
             }
         }
 
+        if (hard > maxHard) hard = maxHard;
         return hard;
     }
 

@@ -23,8 +23,7 @@ public class ProductionGoodsAutoScroller : MonoBehaviour, IBeginDragHandler {
     }
 
     public void StartAutoScroll() {
-        // The old coroutine is not stopped first, so a repeated call leaves two scrolls fighting
-        // over the position.
+        StopAutoScroll();
         scrollCoroutine = StartCoroutine(ScrollCo());
     }
 

@@ -33,7 +33,8 @@ public class VillagerManager : MonoBehaviour {
             SpawnVillager(targetPosition).SetStartStateIdleOrWalk();
         }
 
-        GetRandomGotoPositionWithOffset();
+        if (gotoPositions.Count > 0)
+            GetRandomGotoPositionWithOffset();
     }
 
     public VillagerController SpawnVillager(Vector3 spawnPositon) {
