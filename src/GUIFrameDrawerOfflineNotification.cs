@@ -101,7 +101,9 @@ public class GUIFrameDrawerOfflineNotification : GUIFrameDrawer {
     IEnumerator WaitForAnimationToFinish()
     {
         yield return new WaitForSeconds(WaitForAnimation);
-        DoAfterAnimation();
+        // A notice shown again meanwhile stays up.
+        if (!isOffline)
+            DoAfterAnimation();
     }
 
     public void InjectToGUI()
