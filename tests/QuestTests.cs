@@ -373,22 +373,28 @@ public class QuestTests
         Assert.Equal(1, selector.CurrentGoodAmount);
     }
 
+    /// <summary>The seasonal square's quest, changed on the server and set to end in 3 s, loaded again by a restart; its id.</summary>
+    static int SeasonEndingAfterRestart(GameServer.Account account, System.Action<JObject> change)
+    {
+        SeasonalSquareAfterRestart(account, 10);
+        lock (Play.Server.Lock)
+        {
+            JObject quest = ServerQuest("seasonal_harvest");
+            change(quest);
+            quest["ending_at"] = GameServer.Server.Time(GameServer.Server.Now.AddSeconds(3));
+        }
+        Singleton<SceneLoadingManager>.Instance.RestartGame();
+        Play.Until(() => GameHost.VillagesLoaded == 3 && Quests.CurrentSeasonalQuest != null, 30);
+        return Quests.CurrentSeasonalQuest.ServerData.id;
+    }
+
     [Fact]
     public void AnEndedSeasonalQuestShowsItsFinalRewardsClaimedOnClose()
     {
         Play.ToVillage();
         GameServer.Account account = Play.Account();
-        SeasonalSquareAfterRestart(account, 10);
         // the first stage is done and the season ends while the game runs
-        lock (Play.Server.Lock)
-        {
-            JObject quest = ServerQuest("seasonal_harvest");
-            quest["current_stage"] = 2;
-            quest["ending_at"] = GameServer.Server.Time(GameServer.Server.Now.AddSeconds(3));
-        }
-        Singleton<SceneLoadingManager>.Instance.RestartGame();
-        Play.Until(() => GameHost.VillagesLoaded == 3 && Quests.CurrentSeasonalQuest != null, 30);
-        int id = Quests.CurrentSeasonalQuest.ServerData.id;
+        int id = SeasonEndingAfterRestart(account, quest => quest["current_stage"] = 2);
 
         GUIFrameWindowSeasonalQuestFinal final = Gui.frames.seasonalQuestFinal;
         Play.Until(() => final.IsShown);
@@ -573,16 +579,8 @@ public class QuestTests
     {
         Play.ToVillage();
         GameServer.Account account = Play.Account();
-        SeasonalSquareAfterRestart(account, 10);
         // the square is taken down and the season ends
-        lock (Play.Server.Lock)
-        {
-            account.Buildings.RemoveAll(b => b.id == 8001);
-            ServerQuest("seasonal_harvest")["ending_at"] = GameServer.Server.Time(GameServer.Server.Now.AddSeconds(3));
-        }
-        Singleton<SceneLoadingManager>.Instance.RestartGame();
-        Play.Until(() => GameHost.VillagesLoaded == 3 && Quests.CurrentSeasonalQuest != null, 30);
-        int id = Quests.CurrentSeasonalQuest.ServerData.id;
+        int id = SeasonEndingAfterRestart(account, quest => account.Buildings.RemoveAll(b => b.id == 8001));
 
         Play.Until(() => Gui.frames.seasonalQuestFinal.IsShown);
         Gui.frames.seasonalQuestFinal.acceptButton.onClick.Invoke();
