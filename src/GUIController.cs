@@ -60,7 +60,7 @@ public class GUIController : Singleton<GUIController>
       this.GetComponent<CanvasGroup>().alpha = _screenshotMode ? 0 : 1;
 
       if (Console.Instance != null)
-        Console.Instance.HideWholeCanvas(_screenshotMode ? true : false);
+        Console.Instance.HideWholeCanvas(_screenshotMode);
 
     }
   }
@@ -153,18 +153,18 @@ public class GUIController : Singleton<GUIController>
   /// Each inject method reparents the window under its anchor and sets it as last sibling so it
   /// draws above its siblings, then registers it in frames.
   /// </summary>
-  public void InjecOfflineNotificatioNWindow(GUIFrameDrawerOfflineNotification gUIFrameOfflineNotification)
+  public void InjectOfflineNotificationWindow(GUIFrameDrawerOfflineNotification gUIFrameOfflineNotification)
   {
     gUIFrameOfflineNotification.transform.SetParent(this.anchorWindows);
     gUIFrameOfflineNotification.transform.SetAsLastSibling();
     GUIController.Instance.frames.offlineNotificationDrawer = gUIFrameOfflineNotification;
   }
 
-  public void InjectMailWindow(GUIFrameWindowLogin gUIFrameWindowMail)
+  public void InjectLoginWindow(GUIFrameWindowLogin gUIFrameWindowLogin)
   {
-    gUIFrameWindowMail.transform.SetParent(this.anchorWindows);
-    gUIFrameWindowMail.transform.SetAsLastSibling();
-    GUIController.Instance.frames.loginWindow = gUIFrameWindowMail;
+    gUIFrameWindowLogin.transform.SetParent(this.anchorWindows);
+    gUIFrameWindowLogin.transform.SetAsLastSibling();
+    GUIController.Instance.frames.loginWindow = gUIFrameWindowLogin;
   }
 
   public void InjectConsentWindow(GUIFrameWindowConsent gUIFrameWindowConsent)

@@ -28,7 +28,7 @@ public class GUIFrameDrawerOfflineNotification : GUIFrameDrawer {
         DetailDescription.gameObject.SetActive(false);
         Messenger.AddListener<string>("offline_notification", this.OnOffline);
         Messenger.AddListener("online_notification", this.OnOnline);
-        Messenger.AddListener("loadingFinished", this.ChangeButtongBehaviourToRefresh);
+        Messenger.AddListener("loadingFinished", this.ChangeButtonBehaviourToRefresh);
         RefreshButton.onClick.AddListener(this.RestartGame);
         // Polling starts immediately, even before any offline notice.
         checkConnectionCo = StartCoroutine(this.CheckInternetConnectionAuto());
@@ -108,7 +108,7 @@ public class GUIFrameDrawerOfflineNotification : GUIFrameDrawer {
 
     public void InjectToGUI()
     {
-        Singleton<GUIController>.Instance.InjecOfflineNotificatioNWindow(this);
+        Singleton<GUIController>.Instance.InjectOfflineNotificationWindow(this);
     }
 
     /// <summary>
@@ -128,7 +128,7 @@ public class GUIFrameDrawerOfflineNotification : GUIFrameDrawer {
         GameMaster.Instance.QuestManager.FetchNewQuests();
     }
 
-    void ChangeButtongBehaviourToRefresh()
+    void ChangeButtonBehaviourToRefresh()
     {
         if (checkConnectionCo != null && this != null)
         {

@@ -198,10 +198,10 @@ public class GUIFrameWindowLogin : GUIFrameWindow
     }
 
     /// <summary>
-    /// Hands this instance to the GUIController as the mail window.
+    /// Hands this instance to the GUIController as the login window.
     /// </summary>
     public void InjectToGUI()
     {
-        Singleton<GUIController>.Instance.InjectMailWindow(this);
+        Singleton<GUIController>.Instance.InjectLoginWindow(this);
     }
 }
