@@ -72,7 +72,7 @@ public class GUIFrame : MonoBehaviour {
 			RectTransform r = CanvasGroup.GetComponent<RectTransform>();
 			Vector2 zero = new Vector2(0f,0f);
 			// Stretches the canvas group to fill its parent exactly.
-			CanvasGroup.GetComponent<RectTransform>().offsetMin = zero;
+			r.offsetMin = zero;
 			r.offsetMax = zero;
 		} else {
 			Debug.LogError("No Canvas Group found in children of "+gameObject.name);

@@ -45,7 +45,7 @@ public class GUIFrameDrawerBuildingContext : GUIFrameDrawer
 
 		bool canBeMoved = building.CanBeMoved ();
 
-		bool enoughtToDeconstruct = false; 
+		bool hasRemoveCost = false; 
 		MoveButton.gameObject.SetActive (canBeMoved);
 
 		BalancingAction destroyAction;
@@ -56,15 +56,15 @@ public class GUIFrameDrawerBuildingContext : GUIFrameDrawer
 
 			RemoveCostPanel.SetActive(false);
 
-			List<BalancingRequirement> givenresources;
-			if (destroyAction.req.TryGetValue ("GIVE", out givenresources)) {
-				foreach (var reward in givenresources) {
-					if(reward.reference == "soft" || reward.reference == "hard"){
-						enoughtToDeconstruct = true;
+			List<BalancingRequirement> costs;
+			if (destroyAction.req.TryGetValue ("GIVE", out costs)) {
+				foreach (var cost in costs) {
+					if(cost.reference == "soft" || cost.reference == "hard"){
+						hasRemoveCost = true;
 
 						RemoveCostPanel.SetActive(true);
-						RemoveCostText.text = reward.amount.ToString("N0");
-						RemoveCostImage.sprite = GameMaster.Instance.AssetBundleManager.GetResourceForAssetID<Sprite> ("spr_" + reward.reference);
+						RemoveCostText.text = cost.amount.ToString("N0");
+						RemoveCostImage.sprite = GameMaster.Instance.AssetBundleManager.GetResourceForAssetID<Sprite> ("spr_" + cost.reference);
 						break;
 					}
 				}
@@ -76,7 +76,7 @@ public class GUIFrameDrawerBuildingContext : GUIFrameDrawer
 		
 		// If the building can be neither moved nor removed for a currency cost, nothing opens and
 		// curBuilding keeps its previous value.
-		if (canBeMoved || enoughtToDeconstruct) {
+		if (canBeMoved || hasRemoveCost) {
 			curBuilding = building;
 			
 			//highlight

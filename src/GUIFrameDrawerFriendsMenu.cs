@@ -85,8 +85,8 @@ public class GUIFrameDrawerFriendsMenu : GUIFrameDrawer
 		});
 	}
 
-	private void SetGuildButtonActive(string s, int a){
-		GuildButton.gameObject.SetActive (a >= 1);
+	private void SetGuildButtonActive(string itemId, int amount){
+		GuildButton.gameObject.SetActive (amount >= 1);
 	}
 
 	void TryInviteFriend ()

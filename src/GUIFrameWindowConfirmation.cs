@@ -96,12 +96,12 @@ public class GUIFrameWindowConfirmation : GUIFrameWindow
         }
         
         // Tapping the background can't close the dialog. Hide turns it back on.
-        SetDialogeType(type);
+        SetDialogType(type);
         
         Show();
     }
 
-    void SetDialogeType(WindowType type)
+    void SetDialogType(WindowType type)
     {
         switch (type)
         {

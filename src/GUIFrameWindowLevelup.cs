@@ -108,16 +108,16 @@ public class GUIFrameWindowLevelUp : GUIFrameWindow
         // Fill in buildings unlocked
         if (earn.unlocked_buildings != null)
         {
-            List<BalancingRequirement> events = new List<BalancingRequirement>();
+            List<BalancingRequirement> buildings = new List<BalancingRequirement>();
             foreach (BalancingBuildingUnlock building in earn.unlocked_buildings)
             {
                 // Packs the category and asset id into one string with a dot between them.
                 // SetBuildingUnlockData splits it again. The building stage rides in amount.
-                events.Add(new BalancingRequirement { reference = building.category + '.' + building.asset_id, amount = building.stage });
+                buildings.Add(new BalancingRequirement { reference = building.category + '.' + building.asset_id, amount = building.stage });
             }
 
             goodPoolUnlocks.ItemModifiers += SetBuildingUnlockData;
-            goodPoolUnlocks.FillPool(events, ItemPoolFillType.Additive);
+            goodPoolUnlocks.FillPool(buildings, ItemPoolFillType.Additive);
             goodPoolUnlocks.ItemModifiers -= SetBuildingUnlockData;
         }
     }

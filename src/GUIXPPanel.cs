@@ -69,7 +69,7 @@ public class GUIXPPanel : MonoBehaviour {
         XPBar.RealValue = curXP;
     }
 
-    // Called when the Soft value is updated. It only updated the visuals directly
+    // Called when the XP bar's value changes. It only updates the visuals directly
     void UpdateXPDisplay(float curXP) {
         SetXPText((int)curXP - lastLvlXP, nextLvlXP - lastLvlXP);
     }

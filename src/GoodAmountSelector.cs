@@ -105,7 +105,7 @@ public class GoodAmountSelector : MonoBehaviour
         acceptButton.onClick.AddListener(()=> {
             if (OnAcceptButtonClicked != null) {
 	
-                PlaySalavageAnimation();
+                PlaySalvageAnimation();
                 OnAcceptButtonClicked();
 
             }
@@ -139,7 +139,7 @@ public class GoodAmountSelector : MonoBehaviour
         };
     }
 
-    internal void PlaySalavageAnimation() {
+    internal void PlaySalvageAnimation() {
         acceptButton.interactable = false;
         // Shrinks the icon to zero over one second; accept stays disabled until it finishes.
         GoTween salvageAnimation = SelectedGoodIcon.transform.scaleTo(1f, 0, false);
