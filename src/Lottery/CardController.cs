@@ -124,13 +124,13 @@ namespace Lottery
             yield break;
         }
 
-        IEnumerator CoMoveToNewPos(Vector3 newPos, float speed, float allowedSqauredPositionError)
+        IEnumerator CoMoveToNewPos(Vector3 newPos, float speed, float allowedSquaredPositionError)
         {
             Moving = true;
             Vector3 dist = newPos - transform.position;
             // Squares the distance to compare with the squared error: an error of 0.01 allows 0.1
             // units.
-            while (dist.magnitude * dist.magnitude > allowedSqauredPositionError)
+            while (dist.magnitude * dist.magnitude > allowedSquaredPositionError)
             {
                 dist = newPos - transform.position;
                 // Read each frame by CoScaleDuringMovement; a speed of 0 makes this infinite and

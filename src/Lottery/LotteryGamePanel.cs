@@ -210,14 +210,14 @@ namespace Lottery
 			if (goodPool != null)
 			{
 				List<StorageGood> destroyed = new List<StorageGood>();
-				foreach (StorageGood splitpanel in goodPool.Items)
+				foreach (StorageGood goodPanel in goodPool.Items)
 				{
-					if (splitpanel != null)
+					if (goodPanel != null)
 					{
-						destroyed.Add(splitpanel);
-						if (splitpanel.gameObject != null)
+						destroyed.Add(goodPanel);
+						if (goodPanel.gameObject != null)
 						{
-							Destroy(splitpanel.gameObject);
+							Destroy(goodPanel.gameObject);
 						}
 					}
 				}
@@ -269,19 +269,19 @@ namespace Lottery
 		void FillGoods()
 		{
 			List<Producable> newData = new List<Producable>();
-			List<BalancingRequirement> goodsAndCosts = new List<BalancingRequirement>();
+			List<BalancingRequirement> rewards = new List<BalancingRequirement>();
 			foreach (LotteryServerDataNew item in lotteryServerData_local)
 			{
-				goodsAndCosts.AddRange(item.actions["EARN"]);
+				rewards.AddRange(item.actions["EARN"]);
 			}
-			foreach (BalancingRequirement reward in goodsAndCosts)
+			foreach (BalancingRequirement reward in rewards)
 			{
 				string id = reward.reference;
 
-				BalancingAsset hardData;
+				BalancingAsset assetData;
 				// Rewards whose id is not in the balancing asset list get no panel, which can
 				// leave fewer goods than cards.
-				if (GameMaster.Instance.Balancing.asset_ids.TryGetValue(id, out hardData))
+				if (GameMaster.Instance.Balancing.asset_ids.TryGetValue(id, out assetData))
 				{
 					Producable info;
 					if (!GameMaster.Instance.Balancing.goods.TryGetValue(id, out info))
@@ -337,10 +337,10 @@ namespace Lottery
 			// before shuffling.
 			yield return StartCoroutine(CoMoveCardsBackToOrigin(true));
 			
-			yield return StartCoroutine(CoStartLotteryAfterShowPossibleRewarsds());
+			yield return StartCoroutine(CoStartLotteryAfterShowPossibleRewards());
 		}
 
-		IEnumerator CoStartLotteryAfterShowPossibleRewarsds()
+		IEnumerator CoStartLotteryAfterShowPossibleRewards()
         {
 			yield return new WaitForSeconds(ShowPossibleRewardsTime);
 			StartLottery();

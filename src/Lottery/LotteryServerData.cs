@@ -40,16 +40,16 @@ namespace Lottery
 
         public List<BalancingRequirement> GetGoods()
         {
-            List<BalancingRequirement> reward = new List<BalancingRequirement>();
+            List<BalancingRequirement> goods = new List<BalancingRequirement>();
             foreach (var item in goodsAndCosts)
             {
-                foreach (Dictionary<string, List<BalancingRequirement>> amouts in item)
+                foreach (Dictionary<string, List<BalancingRequirement>> itemActions in item)
                 {
-                    List<BalancingRequirement> rewards = amouts["EARN"];
-                    reward.AddRange(rewards);
+                    List<BalancingRequirement> rewards = itemActions["EARN"];
+                    goods.AddRange(rewards);
                 }
             }
-            return reward;
+            return goods;
         }
 
         public List<BalancingRequirement> GetCostOfNext()
@@ -69,11 +69,11 @@ namespace Lottery
         }
         public int FindEarnAmountByName(string name)
         {
-            foreach (List<Dictionary<string, List<BalancingRequirement>>> dict1 in this.goodsAndCosts)
+            foreach (List<Dictionary<string, List<BalancingRequirement>>> item in this.goodsAndCosts)
             {
-                foreach (var dict in dict1)
+                foreach (var itemActions in item)
                 {
-                    List<BalancingRequirement> values = dict["EARN"];
+                    List<BalancingRequirement> values = itemActions["EARN"];
 					foreach (var value in values)
 					{
                         if (value.reference == name)
