@@ -30,7 +30,7 @@ public class PushNotificationManager : MonoBehaviour
     public bool AlreadyAskedForConsent()
     {
         // 1 means a consent answer was saved, whether yes or no.
-        return PlayerPrefs.GetInt("pushConsentAsked", 0) == 1 ? true : false;
+        return PlayerPrefs.GetInt("pushConsentAsked", 0) == 1;
     }
 
     public void ReCheckConsent()

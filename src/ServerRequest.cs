@@ -41,8 +41,7 @@ public class ServerRequest
         }
         else 
         {
-            string msg = "Could not fetch data from request";
-            Debug.Log(msg);
+            Debug.Log("Could not fetch data from request");
         }
     }
 }

@@ -43,11 +43,11 @@ public class ServerResponse
             dataResponse = ServerController.GetJSONChild(fullResponse, "data");
             // Token.ToString() of a JSON boolean is "True", which matches bool.TrueString;
             // anything else counts as false.
-            status = ServerController.GetJSONChild(fullResponse, "status") == bool.TrueString ? true : false;
+            status = ServerController.GetJSONChild(fullResponse, "status") == bool.TrueString;
 
             if(ServerController.GetJSONChild(fullResponse, "show_ads") != null)
             {
-                canViewAds = ServerController.GetJSONChild(fullResponse, "show_ads") == bool.TrueString ? true : false;
+                canViewAds = ServerController.GetJSONChild(fullResponse, "show_ads") == bool.TrueString;
                 // The ads flag is set on every response that carries it, whatever the status.
                 ServerController.AdsManager.canViewAds = canViewAds;
             }

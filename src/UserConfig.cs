@@ -79,8 +79,7 @@ public class UserConfig
 
     public string LastValidEmail {
         get {
-            string mail = PlayerPrefs.GetString("mail", string.Empty);
-            return mail;
+            return PlayerPrefs.GetString("mail", string.Empty);
         }
         set {
             PlayerPrefs.SetString("mail", value);
