@@ -67,36 +67,36 @@ public class FacebookSDK : MonoBehaviour {
   private void AuthCallback (ILoginResult result) {
     if (FB.IsLoggedIn) {
       // AccessToken class will have session details
-      var aToken = AccessToken.CurrentAccessToken;
+      var accessToken = AccessToken.CurrentAccessToken;
       Debug.Log("Posting facebook login data to server.");
-      string request = string.Empty;
+      string route = string.Empty;
       // Having an auth token means an account already exists, so the Facebook identity is claimed
       // onto it instead of logging in as a separate account.
       if(GameMaster.Instance.UserConfig.HasAuthToken())
       {
-        request = "accounts/claim/facebook";
+        route = "accounts/claim/facebook";
       }else{
-        request = "accounts/login/facebook";
+        route = "accounts/login/facebook";
       }
-      var r = new ServerRequest<UserConfigServerData>(request);
+      var request = new ServerRequest<UserConfigServerData>(route);
       WWWForm form = new WWWForm();
       // The token's JSON is forwarded field by field; each of these five keys must be present, or
       // the indexer returns null and ToString throws before the request is sent.
-      JObject jObject = JObject.Parse(aToken.ToJson());
+      JObject jObject = JObject.Parse(accessToken.ToJson());
       form.AddField("permissions", jObject["permissions"].ToString());
       form.AddField("expiration_timestamp", jObject["expiration_timestamp"].ToString());
       form.AddField("access_token", jObject["access_token"].ToString());
       form.AddField("user_id", jObject["user_id"].ToString());
       form.AddField("last_refresh", jObject["last_refresh"].ToString());
-      r.form = form;
-      r.positiveAction = (UserConfigServerData serverData) => {
+      request.form = form;
+      request.positiveAction = (UserConfigServerData serverData) => {
         GameMaster.Instance.UserConfig.ServerData = serverData;
         Messenger.Broadcast<bool, string>("triedLoginWithFacebook", true, null);
       };
-      r.negativeAction = (ServerResponse response) => {
+      request.negativeAction = (ServerResponse response) => {
         Messenger.Broadcast<bool, string>("triedLoginWithFacebook", false, ServerController.GetErrorStringFromResponse(response));
       };
-      r.Send();
+      request.Send();
     }else{
       // A failed login also lands here, with the same message as a cancel.
       Messenger.Broadcast<bool, string>("triedLoginWithFacebook", false, "User canceled login");

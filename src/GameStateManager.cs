@@ -498,9 +498,9 @@ public class GameStateManager : MonoBehaviour
         request.Send();
 
         // Get resource (gift) pickup count form server
-        ServerRequest<VisitPlayerData> request1 = new ServerRequest<VisitPlayerData>("accounts/info/" + GameMaster.Instance.UserConfig.ServerData.account_id);
-        request1.subkey = "user";
-        request1.positiveAction =
+        ServerRequest<VisitPlayerData> giftPickupsRequest = new ServerRequest<VisitPlayerData>("accounts/info/" + GameMaster.Instance.UserConfig.ServerData.account_id);
+        giftPickupsRequest.subkey = "user";
+        giftPickupsRequest.positiveAction =
             delegate (VisitPlayerData player)
             {
                 if (player != null)
@@ -508,7 +508,7 @@ public class GameStateManager : MonoBehaviour
                     Singleton<GUIController>.Instance.frames.visitPlayerGUI.ActionsLeftCount = player.gift_pickups_left;
                 }
             };
-        request1.Send();
+        giftPickupsRequest.Send();
     }
 
     #endregion

@@ -73,7 +73,7 @@ public class PushNotificationManager : MonoBehaviour
     void TokenReceived(string userID, string pushToken)
     {
         // Update user's Push_Id on server
-        WWWForm request = new WWWForm();
+        WWWForm form = new WWWForm();
 
         // OSXPlayer is reported as iOS too.
         string platform = "UNDEFINED";
@@ -82,23 +82,23 @@ public class PushNotificationManager : MonoBehaviour
         else if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.OSXPlayer)
             platform = "iOS";
 
-        request.AddField("platform", platform);
-        request.AddField("player_id", userID);
-        request.AddField("registration_id", pushToken);
+        form.AddField("platform", platform);
+        form.AddField("player_id", userID);
+        form.AddField("registration_id", pushToken);
 
-        ServerRequest test = new ServerRequest("accounts/push_register");
-        test.form = request;
-        test.Send();
+        ServerRequest request = new ServerRequest("accounts/push_register");
+        request.form = form;
+        request.Send();
     }
 
     void UpdateUserConfigPush(bool enablePush)
     {
-        WWWForm request = new WWWForm();
-        request.AddField("user[push_enabled]", enablePush.ToString().ToLower());
+        WWWForm form = new WWWForm();
+        form.AddField("user[push_enabled]", enablePush.ToString().ToLower());
 
-            ServerRequest test = new ServerRequest("accounts/update");
-            test.form = request;
-            test.Send();
+            ServerRequest request = new ServerRequest("accounts/update");
+            request.form = form;
+            request.Send();
         }
 
     public void RemoveNotifications()

@@ -381,13 +381,13 @@ public class ServerController : MonoBehaviour
     /// With a subKey, a missing or null child gives default(T), and any parse failure is thrown
     /// again with the key and the whole JSON.
     /// </summary>
-    public static T DeserializeData<T>(object cdData, string subKey = null)
+    public static T DeserializeData<T>(object data, string subKey = null)
     {
-        if (cdData == null) {
+        if (data == null) {
             return default (T);
         }
 
-        string jsonSerializedData = cdData.ToString();
+        string jsonSerializedData = data.ToString();
 
         if (!string.IsNullOrEmpty(subKey)) {
             try 
@@ -417,8 +417,8 @@ public class ServerController : MonoBehaviour
         if (string.IsNullOrEmpty(data)) {
             return string.Empty; 
         }
-        JObject o2 = JObject.Parse(data);
-        JToken token = o2[key];
+        JObject json = JObject.Parse(data);
+        JToken token = json[key];
 
         if (token == null || token.Type == JTokenType.Null) {
             return null;
