@@ -129,7 +129,7 @@ public class AudioManager : MonoBehaviour {
             // so repeated pickups sound different.
             if (!specialSounds.TryGetValue("pickUp_" + assetID, out pickUpSoundPath)) {
                 pickUpSoundPath = specialSounds["pickUp"];
-                freeSource.pitch = 0.6f + (float)r.NextDouble() * 0.8f;
+                freeSource.pitch = 0.6f + (float)random.NextDouble() * 0.8f;
             }
             PlaySound(freeSource, pickUpSoundPath);
         }
@@ -183,5 +183,5 @@ public class AudioManager : MonoBehaviour {
         this.master.SetFloat("SoundVolume", flag ? orgSoundVolume : muted);
     }
 
-    private static System.Random r = new System.Random();
+    private static System.Random random = new System.Random();
 }

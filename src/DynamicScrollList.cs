@@ -124,33 +124,33 @@ public class DynamicScrollList<T, R> : ItemPool<T, R> where T : MonoBehaviour
         {
             // Count of items in the range after capping to the data size, e.g. range 3..10 over 8
             // entries gives 5.
-            var cappedEnd = Mathf.Min(itemRangeEnd, itemData.Count) - itemRangeStart;
+            var addedCount = Mathf.Min(itemRangeEnd, itemData.Count) - itemRangeStart;
             switch (fillType)
             {
                 case ItemPoolFillType.Additive:
-                    LatestAddIndex += cappedEnd;
+                    LatestAddIndex += addedCount;
                     if (clipToMax)
                     {
                         // Items pushed past maxItems are recycled from the oldest end, so the
                         // oldest index moves forward by that overflow; with 12 pooled, 3 added and
                         // max 12 it moves by 3.
-                        var startOffset = Mathf.Max(0, Items.Count + cappedEnd - maxItems);
+                        var startOffset = Mathf.Max(0, Items.Count + addedCount - maxItems);
                         OldestAddIndex += startOffset;
                     }
                     break;
                 case ItemPoolFillType.AdditiveFront:
-                    OldestAddIndex -= cappedEnd;
+                    OldestAddIndex -= addedCount;
                     if (clipToMax)
                     {
                         // Adding at the front recycles items from the newest end, so the latest
                         // index moves back by the overflow.
-                        var endOffset = Mathf.Max(0, Items.Count + cappedEnd - maxItems);
+                        var endOffset = Mathf.Max(0, Items.Count + addedCount - maxItems);
                         LatestAddIndex -= endOffset;
                     }
                     break;
                 case ItemPoolFillType.Refill:
                     OldestAddIndex = 0;
-                    LatestAddIndex = cappedEnd - 1;
+                    LatestAddIndex = addedCount - 1;
                     break;
             }
         }
@@ -273,11 +273,11 @@ public class DynamicScrollList<T, R> : ItemPool<T, R> where T : MonoBehaviour
 
             // A begin/end drag pair is sent to the ScrollRect, which makes it take the moved
             // content as its new resting point.
-            var d2 = new PointerEventData(EventSystem.current);
-            d2.button = PointerEventData.InputButton.Left;
-            d2.position = Input.mousePosition;
-            ExecuteEvents.Execute(Scroll.gameObject, d2, ExecuteEvents.beginDragHandler);
-            ExecuteEvents.Execute(Scroll.gameObject, d2, ExecuteEvents.endDragHandler);
+            var dragEvent = new PointerEventData(EventSystem.current);
+            dragEvent.button = PointerEventData.InputButton.Left;
+            dragEvent.position = Input.mousePosition;
+            ExecuteEvents.Execute(Scroll.gameObject, dragEvent, ExecuteEvents.beginDragHandler);
+            ExecuteEvents.Execute(Scroll.gameObject, dragEvent, ExecuteEvents.endDragHandler);
         }
 
 

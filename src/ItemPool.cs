@@ -160,19 +160,19 @@ public class ItemPool<T, R> where T : MonoBehaviour
 
 
             // Slots at or past ItemsAdded hold no data from this fill and get hidden.
-            var numberOfUnusedItems = ItemsAdded;
+            var unusedIndex = ItemsAdded;
 
             //
             //Deactivate unused
             //
             if (deactivateUnused)
             {
-                for (; numberOfUnusedItems < Items.Count; numberOfUnusedItems++)
+                for (; unusedIndex < Items.Count; unusedIndex++)
                 {
                     //if item was destroyed it will be null
-                    if (Items[numberOfUnusedItems].gameObject != null)
+                    if (Items[unusedIndex].gameObject != null)
                     {
-                        Items[numberOfUnusedItems].gameObject.SetActive(false);
+                        Items[unusedIndex].gameObject.SetActive(false);
                     }
                 }
             }

@@ -69,10 +69,10 @@ public class LocaManager : MonoBehaviour {
         Debug.Log("Finished Load Localisation " + languageKey);
 
         //Change Thread behaviour for correct formatting of numbers
-        string languageKey_NLS_norm = languageKey.Replace('_', '-');
+        string cultureName = languageKey.Replace('_', '-');
         // The culture changes before the status check, so it is switched even when the download
         // failed. "de_DE" becomes "de-DE".
-        Thread.CurrentThread.CurrentCulture = new CultureInfo(languageKey_NLS_norm);
+        Thread.CurrentThread.CurrentCulture = new CultureInfo(cultureName);
 
         if (response.status) {
             loadedLocaData = ServerController.DeserializeData<LocaData>(response.dataResponse);
@@ -129,10 +129,10 @@ public class LocaManager : MonoBehaviour {
 			textelement.text = GetLocalisedString(textelement.name);
         }
 
-        List<TextMeshProUGUI> texts2 = new List<TextMeshProUGUI>();
-        texts2.AddRange(obj.GetComponentsInChildren<TextMeshProUGUI>(true));
-        texts2 = texts2.FindAll(txt => txt.name.StartsWith("#"));
-        foreach (TextMeshProUGUI textelement in texts2){
+        List<TextMeshProUGUI> tmpTexts = new List<TextMeshProUGUI>();
+        tmpTexts.AddRange(obj.GetComponentsInChildren<TextMeshProUGUI>(true));
+        tmpTexts = tmpTexts.FindAll(txt => txt.name.StartsWith("#"));
+        foreach (TextMeshProUGUI textelement in tmpTexts){
 			textelement.text = GetLocalisedString(textelement.name);
         }
     }
@@ -170,9 +170,9 @@ public class LocaManager : MonoBehaviour {
             Debug.LogWarning("Requested " + localisationKey+" but loca is null");
         }
         //LOCA KEYS START WITH a '#', remove it for better searching
-        string removePrefix  = localisationKey.Substring(1);
+        string keyWithoutPrefix  = localisationKey.Substring(1);
         // Only the first two parts are used: "#a.b.c" looks up "b" in category "a".
-        string[] keyParts = removePrefix.Split('.'); // 0 == Category, 1==ID
+        string[] keyParts = keyWithoutPrefix.Split('.'); // 0 == Category, 1==ID
         if (keyParts.Length < 2) {
             Debug.LogWarning("Couldn't localise text \"" + localisationKey + "\"!");
             return localisationKey;
@@ -206,8 +206,8 @@ public class LocaManager : MonoBehaviour {
     public string GetLocalisedStringDefault(string localisationKey, string defaultValue)
     {
         //LOCA KEYS START WITH a '#', remove it for better searching
-        string removePrefix = localisationKey.Substring(1);
-        string[] keyParts = removePrefix.Split('.'); // 0 == Category, 1==ID
+        string keyWithoutPrefix = localisationKey.Substring(1);
+        string[] keyParts = keyWithoutPrefix.Split('.'); // 0 == Category, 1==ID
         if (keyParts.Length < 2)
         {
             return defaultValue;

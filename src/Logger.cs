@@ -131,9 +131,9 @@ public class Console : MonoBehaviour
         scrollRect.normalizedPosition = new Vector2(0,Single.MaxValue);
     }
 
-    public void HideWholeCanvas(bool v)
+    public void HideWholeCanvas(bool hide)
     {
-        GetComponent<CanvasGroup>().alpha = v ? 0 : 1;
+        GetComponent<CanvasGroup>().alpha = hide ? 0 : 1;
     }
 
     void AddLogToText(Log log)

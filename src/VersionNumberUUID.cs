@@ -7,20 +7,20 @@ public class VersionNumberUUID : MonoBehaviour {
 
     void Start () {
         var envName = GameMaster.Instance.ServerController.currentEnvironment.name;
-        string envIndex = string.Empty;
+        string envSuffix = string.Empty;
         // The suffix is empty when the name contains neither word.
         if (envName.Contains("Development"))
         {
-            envIndex = " - d";
+            envSuffix = " - d";
         } else if (envName.Contains("Staging"))
         {
-            envIndex = " - s";
+            envSuffix = " - s";
         }
         if (!Debug.isDebugBuild)
         {
             // Release builds show only the first 6 characters of the UUID, which must be at least
             // that long; debug builds show it in full with the environment title.
-            label.text = Application.version + " - " + UserConfig.UUID.Substring(0, 6) + envIndex;
+            label.text = Application.version + " - " + UserConfig.UUID.Substring(0, 6) + envSuffix;
         }
         else
         {

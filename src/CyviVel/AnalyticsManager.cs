@@ -367,26 +367,26 @@ namespace CyviVel
             AnalyticsEvent.Custom("Hard_Currency_Earned", extras);
             // Stays string.Empty for a context without a case below, and the Adjust event is then
             // built with that value.
-            string adJustEventToken = string.Empty;
+            string adjustEventToken = string.Empty;
 
             switch(earnContext) 
             {
                 case HARDCURRENCYEARNEDCONTEXT.LevelUp:
-                    adJustEventToken = AdjustEventToken.HardCurrencyEarnedLvlUp;
+                    adjustEventToken = AdjustEventToken.HardCurrencyEarnedLvlUp;
                     break;
                 case HARDCURRENCYEARNEDCONTEXT.Lottery:
-                    adJustEventToken = AdjustEventToken.HardCurrencyEarnedLottery;
+                    adjustEventToken = AdjustEventToken.HardCurrencyEarnedLottery;
                     break;
                 case HARDCURRENCYEARNEDCONTEXT.Achievement:
-                    adJustEventToken = AdjustEventToken.HardCurrencyEarnedAchievement;
+                    adjustEventToken = AdjustEventToken.HardCurrencyEarnedAchievement;
                     break;
                 case HARDCURRENCYEARNEDCONTEXT.DailyReward:
-                    adJustEventToken = AdjustEventToken.HardCurrencyEarnedDailyReward;
+                    adjustEventToken = AdjustEventToken.HardCurrencyEarnedDailyReward;
                     break;
             }
 
             // Register an Adjust event for earning HC.
-            AdjustEvent adjustEvent = new AdjustEvent(adJustEventToken);
+            AdjustEvent adjustEvent = new AdjustEvent(adjustEventToken);
             Adjust.trackEvent(adjustEvent);
             Debug.Log(string.Format("[ANALYTICS] Hard currency earned: \"{0}\", Context: \"{1}\"", amount, earnContext));
         }
