@@ -3,7 +3,6 @@ using UnityEngine.SceneManagement;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using UnityEngine.Events;
 
@@ -526,7 +525,7 @@ public class GameStateManager : MonoBehaviour
     {
         ServerResponse serverResponse = new ServerResponse(this, "gamestate/quests");
         yield return serverResponse.coroutine;
-        JToken questListData = ServerController.GetJSONChild(serverResponse.dataResponse, "quest_list");
+        string questListData = ServerController.GetJSONChild(serverResponse.dataResponse, "quest_list");
         Dictionary<string, List<QuestServerData>> quests = ServerController.DeserializeData<Dictionary<string, List<QuestServerData>>>(questListData);
         gameMaster.QuestManager.AddQuests(quests, true);
     }
