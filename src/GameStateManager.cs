@@ -3,7 +3,6 @@ using UnityEngine.SceneManagement;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using UnityEngine.Events;
 
@@ -498,9 +497,9 @@ public class GameStateManager : MonoBehaviour
         request.Send();
 
         // Get resource (gift) pickup count form server
-        ServerRequest<VisitPlayerData> request1 = new ServerRequest<VisitPlayerData>("accounts/info/" + GameMaster.Instance.UserConfig.ServerData.account_id);
-        request1.subkey = "user";
-        request1.positiveAction =
+        ServerRequest<VisitPlayerData> giftPickupsRequest = new ServerRequest<VisitPlayerData>("accounts/info/" + GameMaster.Instance.UserConfig.ServerData.account_id);
+        giftPickupsRequest.subkey = "user";
+        giftPickupsRequest.positiveAction =
             delegate (VisitPlayerData player)
             {
                 if (player != null)
@@ -508,7 +507,7 @@ public class GameStateManager : MonoBehaviour
                     Singleton<GUIController>.Instance.frames.visitPlayerGUI.ActionsLeftCount = player.gift_pickups_left;
                 }
             };
-        request1.Send();
+        giftPickupsRequest.Send();
     }
 
     #endregion
@@ -526,7 +525,7 @@ public class GameStateManager : MonoBehaviour
     {
         ServerResponse serverResponse = new ServerResponse(this, "gamestate/quests");
         yield return serverResponse.coroutine;
-        JToken questListData = ServerController.GetJSONChild(serverResponse.dataResponse, "quest_list");
+        string questListData = ServerController.GetJSONChild(serverResponse.dataResponse, "quest_list");
         Dictionary<string, List<QuestServerData>> quests = ServerController.DeserializeData<Dictionary<string, List<QuestServerData>>>(questListData);
         gameMaster.QuestManager.AddQuests(quests, true);
     }
