@@ -243,11 +243,11 @@ public class BuildingController : MonoBehaviour
 
     void LoadBehaviour()
     {
-        System.Type action = CustomBuildingActions.GetCustomAction(ServerData.asset_id);
+        System.Type behaviourType = CustomBuildingActions.GetCustomAction(ServerData.asset_id);
 
-        if (action != null)
+        if (behaviourType != null)
         {
-            customBehaviour = gameObject.AddComponent(action) as BuildingBehaviour;
+            customBehaviour = gameObject.AddComponent(behaviourType) as BuildingBehaviour;
             customBehaviour.OnInit(this);
         }
     }
@@ -543,8 +543,8 @@ public class BuildingController : MonoBehaviour
             Vector3 brushCenter = transform.position + new Vector3(halfExtents.x, halfExtents.y / 2f, halfExtents.z);
 
             // OverlapBox expects a bit mask, so the layer index is shifted into one.
-            int decalstaticDecalLayer = 1 << LayerMask.NameToLayer("Decal");
-            Collider[] colliders = Physics.OverlapBox(brushCenter, halfExtents, transform.rotation, decalstaticDecalLayer);
+            int decalLayerMask = 1 << LayerMask.NameToLayer("Decal");
+            Collider[] colliders = Physics.OverlapBox(brushCenter, halfExtents, transform.rotation, decalLayerMask);
 
             foreach (Collider hitcollider in colliders)
             {
@@ -1108,9 +1108,9 @@ public class BuildingController : MonoBehaviour
     private IEnumerator ResyncBuildingDataCo(bool reinitializeBuilding = true)
     {
 
-        ServerResponse buildingResposne = new ServerResponse(this, "gamestate/buildings/" + ServerData.id);
-        yield return buildingResposne.coroutine;
-        BuildingServerData building = ServerController.DeserializeData<BuildingServerData>(buildingResposne.dataResponse, "placed_object");
+        ServerResponse buildingResponse = new ServerResponse(this, "gamestate/buildings/" + ServerData.id);
+        yield return buildingResponse.coroutine;
+        BuildingServerData building = ServerController.DeserializeData<BuildingServerData>(buildingResponse.dataResponse, "placed_object");
 
         if (reinitializeBuilding)
         {
@@ -1234,10 +1234,10 @@ public class BuildingController : MonoBehaviour
                 bool canStoreItem = true;
                 foreach (BalancingRequirement eReq in col.EarnRequirements)
                 {
-                    BalancingAsset req;
-                    if (GameMaster.Instance.Balancing.asset_ids.TryGetValue(eReq.reference, out req))
+                    BalancingAsset asset;
+                    if (GameMaster.Instance.Balancing.asset_ids.TryGetValue(eReq.reference, out asset))
                     {
-                        if (req.visible_in_inventory)
+                        if (asset.visible_in_inventory)
                         {
                             if (eReq.amount > remainingCapacity)
                             {
