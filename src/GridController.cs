@@ -38,7 +38,7 @@ public class GridController : MonoBehaviour
                 int? tileValue = grid_extensions[z][x];
                 if (tileValue != null)
                 {
-                    tiles[GetTrusted1DIndex(x, z)] = new GridTile((int)tileValue);
+                    tiles[GetTrusted1DIndex(x, z)] = new GridTile(tileValue);
                 }
             }
         }
@@ -223,9 +223,9 @@ public class GridController : MonoBehaviour
             {
                 var tile = tiles[Get1DIndex(x, z)];
 
-                if (tile != null && tiles[Get1DIndex(x, z)].extension != null)
+                if (tile != null && tile.extension != null)
                 {
-                    int value = (int)tiles[Get1DIndex(x, z)].extension;
+                    int value = (int)tile.extension;
 
                     Color fillColour = Color.HSVToRGB(value / 10f, 1, 1);
                     Gizmos.color = fillColour;
