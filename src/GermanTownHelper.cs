@@ -29,10 +29,10 @@ public static class GermanTownHelper
                     break;
                 }
 
-                Producable igGood;
-                if (GameMaster.Instance.Balancing.all_events_and_goods.TryGetValue(ingredient.reference, out igGood))
+                Producable ingredientGood;
+                if (GameMaster.Instance.Balancing.all_events_and_goods.TryGetValue(ingredient.reference, out ingredientGood))
                 {
-                    hard += GetHardCostFromGood(igGood) * ingredient.amount;
+                    hard += GetHardCostFromGood(ingredientGood) * ingredient.amount;
                 }
                 else
                 {

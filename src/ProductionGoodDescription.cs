@@ -43,11 +43,11 @@ public class ProductionGoodDescription : InfoDescription {
 		}
 		GoodNameText.text = GameMaster.Instance.LocaManager.GetLocalisedString(good);
 
-		List<BalancingRequirement> pre;
+		List<BalancingRequirement> materials;
 		// Materials come from the good's "GIVE" action; without one all rows are hidden rather
 		// than left from the previous good.
-		if(good.actions.TryGetValue("GIVE", out pre)) {
-			neededGoodPool.FillPool(pre);
+		if(good.actions.TryGetValue("GIVE", out materials)) {
+			neededGoodPool.FillPool(materials);
 		}
 		else {
 			neededGoodPool.HideAll();
@@ -63,16 +63,16 @@ public class ProductionGoodDescription : InfoDescription {
 		}
 	}
 
-	private void UpdateNeededGood(NeededGoodInfo info, BalancingRequirement prodGood) {
+	private void UpdateNeededGood(NeededGoodInfo info, BalancingRequirement neededGood) {
 		// For an unknown reference the row keeps the text and icon of whatever it showed before;
 		// only a warning is logged.
-		if(GameMaster.Instance.Balancing.all_events_and_goods.ContainsKey(prodGood.reference)) {
+		if(GameMaster.Instance.Balancing.all_events_and_goods.ContainsKey(neededGood.reference)) {
 			// Shows stock over required amount, e.g. "1,200/50" with "N0" grouping.
-			info.AmountText.text = GameMaster.Instance.Inventory[prodGood.reference].ToString("N0")+"/"+prodGood.amount.ToString("N0");
-			Producable dataGood = GameMaster.Instance.Balancing.all_events_and_goods[prodGood.reference];
-			info.GoodIcon.sprite = GameMaster.Instance.AssetBundleManager.GetResourceForAssetID<Sprite>("spr_" + dataGood.asset_id);
+			info.AmountText.text = GameMaster.Instance.Inventory[neededGood.reference].ToString("N0")+"/"+neededGood.amount.ToString("N0");
+			Producable good = GameMaster.Instance.Balancing.all_events_and_goods[neededGood.reference];
+			info.GoodIcon.sprite = GameMaster.Instance.AssetBundleManager.GetResourceForAssetID<Sprite>("spr_" + good.asset_id);
 		} else {
-			Debug.LogWarning("Goods does not contain " + prodGood.reference);
+			Debug.LogWarning("Goods does not contain " + neededGood.reference);
 		}
 	}
 }

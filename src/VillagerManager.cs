@@ -37,11 +37,11 @@ public class VillagerManager : MonoBehaviour {
             GetRandomGotoPositionWithOffset();
     }
 
-    public VillagerController SpawnVillager(Vector3 spawnPositon) {
+    public VillagerController SpawnVillager(Vector3 spawnPosition) {
         bool isMale = Helper.FlipCoin();
         GameObject go = GameObject.Instantiate(isMale ? villagerPrefabMale : villagerPrefabFemale);
         go.transform.Rotate(0, 180, 0);
-        go.transform.position = spawnPositon;
+        go.transform.position = spawnPosition;
 
         VillagerController controller = go.GetComponent<VillagerController>();
         controller.isMale = isMale;

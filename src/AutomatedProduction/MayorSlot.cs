@@ -109,8 +109,8 @@ namespace AutomatedProduction
 
 			for(int i = 0; i < SlotsBound.transform.childCount; i++)
 			{
-				Transform mayorSlot = SlotsBound.transform.GetChild(i);
-				Transform productionSlotBackground = mayorSlot.GetChild(0);
+				Transform slot = SlotsBound.transform.GetChild(i);
+				Transform productionSlotBackground = slot.GetChild(0);
 				productionSlotBackgroundImages.Add(productionSlotBackground.GetComponent<Image>());
 			}
 

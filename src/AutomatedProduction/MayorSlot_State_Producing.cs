@@ -190,7 +190,7 @@ public class MayorSlot_State_Producing : MayorSlotState {
         Debug.Log($"Starting production of \"{producable.asset_id}\" with recursive costs: {recursiveCost}. Recursion Output: {recursionOutput.ToString()}");
         mayorSlot.productionSlot.UpdateDisplay(producable);
         // The recursive cost is shown as a time, so it is read as seconds of production.
-        mayorSlot.ProductionTimerText.text = TimeHelper.GetFormattedTimeString(recursiveCost).ToString();
+        mayorSlot.ProductionTimerText.text = TimeHelper.GetFormattedTimeString(recursiveCost);
 
         productionProcess = new ProductionProcess(producable, mayorSlot.GetFocusedBuilding().ServerData.id);
         productionProcess.SetIsAutomatedProcess(true);
@@ -277,7 +277,7 @@ public class MayorSlot_State_Producing : MayorSlotState {
                 prodBuilding.CollectAllGoods(true, true);
             }
         } else {
-            // When not boosted we wait in the ready state until the players collects, because for the boosting we always use CollectAllGoods when the timer is done
+            // When not boosted we stay in this state until the player collects, because for the boosting we always use CollectAllGoods when the timer is done
             Messenger.Broadcast("production_finished");
         }
 
@@ -414,9 +414,9 @@ public class MayorSlot_State_Producing : MayorSlotState {
 
             OnProcessActuallyCollected += () => {
                 if (mayorSlot.serverUnlocksData.automated_production > DateTime.UtcNow) {
-                    var e = new MayorSlot_State_Producing(mayorSlot);
-                    e.SetProducableData(goodData);
-                    nextState = e;
+                    var producingState = new MayorSlot_State_Producing(mayorSlot);
+                    producingState.SetProducableData(goodData);
+                    nextState = producingState;
                 } else {
                     nextState = new MayorSlot_State_Locked(mayorSlot);
                 }

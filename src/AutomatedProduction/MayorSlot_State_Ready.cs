@@ -40,9 +40,9 @@ public class MayorSlot_State_Ready : MayorSlotState {
     public override void HandleGoodDropped(Producable goodData) {
         // The producing state is created with the good; the switch takes effect when Update
         // returns nextState.
-        var e = new MayorSlot_State_Producing(mayorSlot);
-        e.SetProducableData(goodData);
-        nextState = e;
+        var producingState = new MayorSlot_State_Producing(mayorSlot);
+        producingState.SetProducableData(goodData);
+        nextState = producingState;
         base.HandleGoodDropped(goodData);
     }
 }
