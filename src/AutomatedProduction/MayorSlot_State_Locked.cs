@@ -117,8 +117,8 @@ namespace AutomatedProduction
                 {
                     MayorSlot_State_Producing producing_state = new MayorSlot_State_Producing(mayorSlot);
                     producing_state.SetProducableData(immediateStartProducable);
-                    // nextState is presumably what the base Update returns, so the switch to
-                    // producing or ready happens on the next frame.
+                    // nextState is what the base Update returns, so the switch to producing or
+                    // ready happens on the slot's next Update.
                     nextState = producing_state;
                 }
                 else {
