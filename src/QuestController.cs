@@ -59,12 +59,12 @@ public class QuestController {
         if (NotificationState == global::NotificationState.fresh
             || NotificationState == global::NotificationState.changed) {
             // Notify backend that we have seen to the notification
-            WWWForm request = new WWWForm();
-            request.AddField("quest[id]", ServerData.id);
+            WWWForm form = new WWWForm();
+            form.AddField("quest[id]", ServerData.id);
 
-            ServerRequest test = new ServerRequest("gamestate/quests/start");
-            test.form = request;
-            test.Send();
+            ServerRequest request = new ServerRequest("gamestate/quests/start");
+            request.form = form;
+            request.Send();
         }
 
         // A fresh or changed quest becomes "none" once shown; a completed one keeps its state.
@@ -116,8 +116,7 @@ public class QuestController {
 
     public int GetCompletedAmount(BalancingRequirement totalTargetRequirement) {
         // First throws when no completed entry has the same reference.
-        int filled =  CompletedRequirements.Where(o => o.reference == totalTargetRequirement.reference).First().amount;
-        return  filled;
+        return CompletedRequirements.Where(o => o.reference == totalTargetRequirement.reference).First().amount;
     }
     
     // the amount still not filled
@@ -129,17 +128,17 @@ public class QuestController {
     
     public virtual void ClaimCompleted(Vector2 spawnPosition, bool destroyAfterClaimed = true) {
         // Notify backend that the quest is completed
-        WWWForm request = new WWWForm();
-        request.AddField("quest[id]", ServerData.id);
+        WWWForm form = new WWWForm();
+        form.AddField("quest[id]", ServerData.id);
 
-        ServerRequest test = new ServerRequest("gamestate/quests/complete");
-        test.form = request;
+        ServerRequest request = new ServerRequest("gamestate/quests/complete");
+        request.form = form;
 
         // remove the quest items from the players inventory if we have any and the quest hasn't already been completed before 
         GameMaster.Instance.Inventory.RemoveQuestGiveItems(TotalTargetRequirements);
 
         // Rewards, trophy and removal happen only after the server confirms.
-        test.positiveAction = () => {
+        request.positiveAction = () => {
             // No longer need the GIVE items on the quest once we sent to server as it's handed in
             // Hint: The item is actually removed on the server, but we want instant feedback for the user
             GameMaster.Instance.Inventory.ClaimRewards(Rewards, spawnPosition);
@@ -153,7 +152,7 @@ public class QuestController {
             }
         };
 
-        test.Send();
+        request.Send();
     }
 
     protected virtual void OnQuestCompleted() {

@@ -40,7 +40,7 @@ public class QuestControllerBuildingBased : QuestController
         if (!GameMaster.Instance.ServerController.IsAtOwnPlayer)
             return;
 
-        var target = GameMaster.Instance.BuildingManager.FindBuildingsWithAssetID(ServerData.placed_asset_id); ;
+        var target = GameMaster.Instance.BuildingManager.FindBuildingsWithAssetID(ServerData.placed_asset_id);
         if (target == null || target.Count == 0)
         {
             Debug.LogError("Couldn't find building with asset ID \"" + ServerData.placed_asset_id + "\"");
@@ -99,8 +99,7 @@ public class QuestControllerBuildingBased : QuestController
         else
         {
             // The asset bundle resource name matches the child name, "pref_" plus the quest key.
-            string questResourceName = "pref_" + ServerData.key;
-            var resource = GameMaster.Instance.AssetBundleManager.GetResourceForAssetID<GameObject>(questResourceName);
+            var resource = GameMaster.Instance.AssetBundleManager.GetResourceForAssetID<GameObject>(newName);
             if (resource != null)
             { 
                 currentQuestGameobject = GameObject.Instantiate(resource);
@@ -108,7 +107,7 @@ public class QuestControllerBuildingBased : QuestController
             }
             else
             {
-                Debug.LogWarning("Could not find " + questResourceName);
+                Debug.LogWarning("Could not find " + newName);
                 return;
             }  
         }

@@ -28,7 +28,7 @@ public class QuestControllerGuild : QuestController
 
         if (totalAmount > 0)
         {
-            return (float)completedAmount/(float)totalAmount;
+            return (float)completedAmount/totalAmount;
         }
         return 0;
     }
