@@ -64,13 +64,13 @@ public class GUIFrameWindowQuestInfoSeasonalContribute : GUIFrameWindowQuestInfo
 			serverRequest.subkey = "quest_list";
 			serverRequest.positiveAction = delegate(List<QuestServerData> allSeasonalQuestSteps)
 			{
-				foreach (QuestServerData allSeasonalQuestStep in allSeasonalQuestSteps)
+				foreach (QuestServerData seasonalQuestStep in allSeasonalQuestSteps)
 				{
 					// Only steps whose info is "contribute" become meter stages and reward
 					// markers.
-					if (allSeasonalQuestStep.info == "contribute")
+					if (seasonalQuestStep.info == "contribute")
 					{
-						allStaticContributeSteps.Add(allSeasonalQuestStep);
+						allStaticContributeSteps.Add(seasonalQuestStep);
 					}
 				}
 				// The window is built inside the callback because the stage list exists only after
@@ -203,7 +203,7 @@ public class GUIFrameWindowQuestInfoSeasonalContribute : GUIFrameWindowQuestInfo
 		float alreadyCompletedStepsOffset = currentStageIndex * normalizedSliderDistanceBetweenRewards;
 		// Progress within the current stage is IS over GIVE, scaled to one stage's share, for
 		// example 50/200 times 0.25 gives 0.0625.
-		float currentStepCompleted = (float)curQuest.ServerData.actions["IS"][0].amount / (float)curQuest.ServerData.actions["GIVE"][0].amount * normalizedSliderDistanceBetweenRewards;
+		float currentStepCompleted = (float)curQuest.ServerData.actions["IS"][0].amount / curQuest.ServerData.actions["GIVE"][0].amount * normalizedSliderDistanceBetweenRewards;
 		float startPosition = contributeMeter.value;
 		float timer = 0f;    
 		float duration = 0.4f;
@@ -250,12 +250,12 @@ public class GUIFrameWindowQuestInfoSeasonalContribute : GUIFrameWindowQuestInfo
 		string prevInfo = curQuest.ServerData.info;
         ServerRequest serverRequest = new ServerRequest("gamestate/quests/contribute");
         serverRequest.form = form;
-        serverRequest.negativeAction = (UnityAction<ServerResponse>)Delegate.Combine(serverRequest.negativeAction, (UnityAction<ServerResponse>)delegate
+        serverRequest.negativeAction += delegate
         {
             GameMaster.Instance.Inventory.ExecuteRequirement(contributeRequirement, false);
             goodAmountSelector.acceptButton.interactable = true;
-        });
-        serverRequest.positiveAction = (UnityAction)Delegate.Combine(serverRequest.positiveAction, (UnityAction)delegate
+        };
+        serverRequest.positiveAction += delegate
         {
 			if(prevInfo != "endless")
              	UpdateContributeSlider(contributeRequirement.amount);
@@ -267,7 +267,7 @@ public class GUIFrameWindowQuestInfoSeasonalContribute : GUIFrameWindowQuestInfo
 				goodAmountSelector.CurrentGoodAmount = 0;
 			}
 			m_ContributionAnimator.SetTrigger("anim_bounce");
-        });
+        };
         serverRequest.Send();
     }
 

@@ -23,7 +23,7 @@ public class GUIFrameWindowSelectGoods : GUIFrameWindow
 
 	private ItemPool<StorageGood, BalancingRequirement> itemPool;
 
-    private bool isInSavageWindow;
+    private bool isInSalvageWindow;
     private int currentCost;
     private GUIFrameWindow caller;
 
@@ -69,7 +69,7 @@ public class GUIFrameWindowSelectGoods : GUIFrameWindow
     /// </summary>
     public void DisplayGuildContribute()
     {
-        isInSavageWindow = false;
+        isInSalvageWindow = false;
         title.text = GameMaster.Instance.LocaManager.GetLocalisedString("gui", "select_items_contribute_header");
         goodAmountSelector.buttonLabel.text = GameMaster.Instance.LocaManager.GetLocalisedString("gui", "select_items_contribute_btn");
         caller = GUIController.Instance.frames.guildWindow;
@@ -117,7 +117,7 @@ public class GUIFrameWindowSelectGoods : GUIFrameWindow
     /// </summary>
     public void DisplayStorageSalvage()
     {
-        isInSavageWindow = true;
+        isInSalvageWindow = true;
 
         title.text = GameMaster.Instance.LocaManager.GetLocalisedString("gui", "select_items_recycle_header");
         goodAmountSelector.buttonLabel.text = GameMaster.Instance.LocaManager.GetLocalisedString("gui", "select_items_recycle_btn");
@@ -205,7 +205,7 @@ public class GUIFrameWindowSelectGoods : GUIFrameWindow
     /// </summary>
     private void GoodOrAmountChanged(Producable good, int amount)
     {
-        if (isInSavageWindow)
+        if (isInSalvageWindow)
         {
             CurrentCost = amount * GermanTownHelper.GetSalvageCost(good);
         }
@@ -231,10 +231,9 @@ public class GUIFrameWindowSelectGoods : GUIFrameWindow
         GameMaster.Instance.Balancing.all_events_and_goods.Values.CopyTo(allgoods, 0);
         for (int i = 0; i < 12 && i + itemPool.ItemsAdded < allgoods.Length; ++i)
         {
-            var itemRequ = allgoods[itemPool.ItemsAdded + i].asset_id;
             goodset.Add(new BalancingRequirement
             {
-                reference = itemRequ
+                reference = allgoods[itemPool.ItemsAdded + i].asset_id
             });
         }
 
@@ -267,7 +266,7 @@ public class GUIFrameWindowSelectGoods : GUIFrameWindow
 
         request.positiveAction += () =>
         {
-            if (isInSavageWindow)
+            if (isInSalvageWindow)
             {
                 RefillSalvagePool();
             }
@@ -315,7 +314,7 @@ public class GUIFrameWindowSelectGoods : GUIFrameWindow
 
         request.positiveAction += () =>
         {
-            if (isInSavageWindow)
+            if (isInSalvageWindow)
             {
                 RefillSalvagePool();
             }
