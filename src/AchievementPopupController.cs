@@ -65,7 +65,7 @@ public class AchievementPopupController : GUIFrame
             }
 
             // Rewards are granted only after the achievement has been shown for its full time.
-            GameMaster.Instance.Inventory.ClaimRewards(rewards, (Vector2)transform.position);
+            GameMaster.Instance.Inventory.ClaimRewards(rewards, transform.position);
         }
         
         if (achievementsToShow.Count <= 0)

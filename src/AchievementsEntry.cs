@@ -56,6 +56,6 @@ public class AchievementsEntry : MonoBehaviour
 
         progress.text = current.ToString("N0") + " / " + target.ToString("N0");
         // A target of zero gives infinity or NaN here. As an example, 3 of 10 gives 0.3.
-        slider.value = (float)current / (float)target;
+        slider.value = (float)current / target;
     }
 }

@@ -3,7 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Seasonal variant of the village quest window; it differs only in the broadcast message name.
+/// Seasonal variant of the village quest window; it adds the seasonal countdown and broadcasts
+/// another message name.
 /// </summary>
 public class GUIFrameWindowQuestInfoSeasonalConstruct : GUIFrameWindowQuestInfoSeasonal
 {

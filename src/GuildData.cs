@@ -55,8 +55,8 @@ public class RankedGuildData : GuildData
 }
 
 /// <summary>
-/// Server calls and dialogs for neighbourhood membership. Requests without a negativeAction fall
-/// back to the default error printer in ServerRequest.
+/// Server calls and dialogs for neighbourhood membership. A negativeAction passed in, null when
+/// left out, replaces the default error printer in ServerRequest.
 /// </summary>
 public static class GuildInteractions
 {

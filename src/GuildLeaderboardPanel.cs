@@ -18,9 +18,9 @@ public class GuildLeaderboardPanel : WindowTab
 	/// </summary>
 	private void Awake()
 	{
-		var itemPool = new DynamicScrollList<ScrollListEntry, RankedGuildData>(Scroll, DummyEntry, ContentPanel, 10);
-		itemPool.ItemModifiers += FillEntryData;
-		serverScroll = new ServerScrollList<ScrollListEntry, RankedGuildData>(itemPool,10);
+		var scroll = new DynamicScrollList<ScrollListEntry, RankedGuildData>(Scroll, DummyEntry, ContentPanel, 10);
+		scroll.ItemModifiers += FillEntryData;
+		serverScroll = new ServerScrollList<ScrollListEntry, RankedGuildData>(scroll,10);
 		serverScroll.DataListSubkey = "guild_list";
 		serverScroll.ContentUrl = "social/leaderboards/guilds";
 		serverScroll.EnableAutoLoading(false);

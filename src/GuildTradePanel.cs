@@ -12,7 +12,7 @@ public class GuildTradePanel : WindowTab
 
     private Dictionary<int, GuildTradeRequestData> requestedItems = new Dictionary<int, GuildTradeRequestData>();
 
-    private int requestID;
+    private int nextRequestID;
 
     public GUIFrameWindowSelectGoods requestPanel;
 
@@ -31,7 +31,7 @@ public class GuildTradePanel : WindowTab
     {
         get
         {
-            return requestID++;
+            return nextRequestID++;
         }
     }
 

@@ -54,23 +54,23 @@ public class QuestQuickInfoPanel : MonoBehaviour
         {
             // Stays -1 and the progress text stays unchanged when the chosen requirement index
             // does not exist.
-            int num = -1;
+            int completedAmount = -1;
             BalancingRequirement balancingRequirement = null;
             // The main view needs at least one requirement and the additional view needs at least
             // two.
             if (!isAdditional && displayedQuest.TotalTargetRequirements.Count > 0)
             {
                 balancingRequirement = displayedQuest.TotalTargetRequirements[0];
-                num = displayedQuest.GetCompletedAmount(balancingRequirement);
+                completedAmount = displayedQuest.GetCompletedAmount(balancingRequirement);
                 // The tick appears once the completed amount reaches or passes the target, for
                 // example 5/5 or 6/5.
-                CompleteIcon.gameObject.SetActive(num >= balancingRequirement.amount);
+                CompleteIcon.gameObject.SetActive(completedAmount >= balancingRequirement.amount);
             }
             else if (isAdditional && displayedQuest.TotalTargetRequirements.Count > 1)
             {
                 balancingRequirement = displayedQuest.TotalTargetRequirements[1];
-                num = displayedQuest.GetCompletedAmount(balancingRequirement);
-                CompleteIcon.gameObject.SetActive(num >= balancingRequirement.amount);
+                completedAmount = displayedQuest.GetCompletedAmount(balancingRequirement);
+                CompleteIcon.gameObject.SetActive(completedAmount >= balancingRequirement.amount);
             }
             if (balancingRequirement != null)
                 Progress.text = displayedQuest.GetCompletedAmount(balancingRequirement).ToString("N0") + "/" + balancingRequirement.amount.ToString("N0");

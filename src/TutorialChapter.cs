@@ -23,9 +23,9 @@ public class TutorialChapter : TutorialStep {
 	}
 
 	/// <summary>
-	/// Checks the completion of all child steps
+	/// Checks whether the chapter's condition already holds, so it needs no playing
 	/// </summary>
-	/// <returns><c>true</c>, if completion was checked, <c>false</c> otherwise.</returns>
+	/// <returns><c>true</c>, if the chapter counts as done, <c>false</c> otherwise.</returns>
 	protected virtual bool CheckCompletion()
 	{
 		return true;

@@ -19,7 +19,7 @@ public class TutorialStepConditionalBoost : TutorialStep
     }
 
 
-    public void HandleProductionFinish(ProcessFinishedEvent e, object c)
+    public void HandleProductionFinish(ProcessFinishedEvent e, object producedObject)
     {
         FocusedFrame.OnFrameHide -= HandleWindowHide;
         if (e.WasBoosted)
@@ -54,7 +54,7 @@ public class TutorialStepConditionalBoost : TutorialStep
             }
             var pickGoodStep = master.CreateTutorialStep<TutorialStepPickCollectable>(this.transform);
 
-            var collectable = c as Collectable;
+            var collectable = producedObject as Collectable;
             // Locked until the pick step enables it, so it can't be collected before the dialog.
             collectable.interactable = false;
             pickGoodStep.Collectable = collectable;

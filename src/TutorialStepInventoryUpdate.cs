@@ -13,7 +13,7 @@ public class TutorialStepInventoryUpdate : TutorialStep {
 		Messenger.AddListener<string, int>("inventoryRelativeUpdate_" + assetID, InventoryUpdated);
 	}
 	
-	void InventoryUpdated (string arg1, int arg2)
+	void InventoryUpdated (string id, int amount)
 	{
 		Messenger.RemoveListener<string, int>("inventoryRelativeUpdate_" + assetID, InventoryUpdated);
 		CompleteStep();

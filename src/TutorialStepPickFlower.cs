@@ -11,15 +11,15 @@ public class TutorialStepPickFlower : TutorialStep {
         base.StartStep();
         master.DisableAllSelectables();
 
-        foreach (var flw_con in GameMaster.Instance.FlowerManager.flowers)
+        foreach (var flower in GameMaster.Instance.FlowerManager.flowers)
         {
-            flw_con.HoldDownHandler.interactable = true;
+            flower.HoldDownHandler.interactable = true;
         }
 
         Messenger.AddListener<string, int>("inventoryRelativeUpdate_flower", InventoryUpdated);
     }
 
-    void InventoryUpdated(string arg1, int arg2)
+    void InventoryUpdated(string id, int amount)
     {
         // Unsubscribes before completing, so a later flower inventory change cannot complete the
         // step a second time.

@@ -13,12 +13,12 @@ public class TutorialStepUpgrade : TutorialStep {
 
         // Takes the first Button found under the upgrade button, which becomes the only selectable
         // control.
-        var mbuy = button.GetComponentInChildren<Button>();
-        master.SetSelectableSolo(mbuy);
+        var buyButton = button.GetComponentInChildren<Button>();
+        master.SetSelectableSolo(buyButton);
         // Completes on the upgrade event, not on the click, so a tap that does not upgrade does
         // not advance the step.
         button.OnUpgrade += CompleteStep;
-        master.tutorialArrow.ShowArrow(mbuy.transform as RectTransform, TutorialArrowType.TAP);
+        master.tutorialArrow.ShowArrow(buyButton.transform as RectTransform, TutorialArrowType.TAP);
     }
 
     void OnClickedHandler() {
