@@ -183,7 +183,7 @@ public class InventoryController : IDictionary<string, int>
 
     public IEnumerator<KeyValuePair<string, int>> GetEnumerator()
     {
-        return _dictionary.GetEnumerator(); ;
+        return _dictionary.GetEnumerator();
     }
 
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
