@@ -29,7 +29,7 @@ public class FlowerManager : MonoBehaviour
 			for (int i = 0; i < flowerCount; i++)
 			{
 				var flowerPrefab = GameMaster.Instance.AssetBundleManager.GetResourceForAssetID<GameObject>("pref_Flowers_01");
-				var go = (GameObject)Instantiate(flowerPrefab);
+				var go = Instantiate(flowerPrefab);
 				go.transform.position = GetFlowerPosition();
 
 				flowers.Add(go.GetComponent<FlowerController>());

@@ -203,7 +203,7 @@ public class GridController : MonoBehaviour
         }
 	}
 
-	public void TappedOnEmptyCell(Vector3 vector3)
+	public void TappedOnEmptyCell(Vector3 position)
 	{
 	}
 
