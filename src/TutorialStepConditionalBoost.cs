@@ -44,8 +44,8 @@ public class TutorialStepConditionalBoost : TutorialStep
                 var tap = master.CreateTutorialStep<TutorialStepTap>(this.transform);
                 // This copy sits under the tap step, so it runs as the tap's child in addition to
                 // the chained dialog.
-                var dialog2 = Instantiate(dialog.gameObject);
-                dialog2.transform.SetParent(tap.transform);
+                var dialogCopy = Instantiate(dialog.gameObject);
+                dialogCopy.transform.SetParent(tap.transform);
 
                 tap.StepCompleted = new TutorialStep.StepCompletedEvent();
 
