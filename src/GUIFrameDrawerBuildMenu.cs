@@ -226,7 +226,7 @@ public class GUIFrameDrawerBuildMenu : GUIFrameDrawer
 			int index = _buildingButtons.IndexOf (_buildingButtonsForCurrentCategory [assetID]);
 			// Position is index over item count, so with 10 items, index 5 gives 0.5. The last
 			// item maps just below 1.
-			float position = ((float)index) / (float)currentItemCount;
+			float position = (float)index / currentItemCount;
 			scroll.horizontalNormalizedPosition = position;
 		} else {
 			Debug.LogWarning("Current category doesn't contain "+ assetID);

@@ -188,7 +188,7 @@ namespace Lottery
 			// inventory.
 			if (reward.reference == "soft" || reward.reference == "xp" || reward.reference == "hard")
 			{
-				OrbFactory.CreateCollectionOrb(lotteryServerData_local[0].actions["EARN"][0], (Vector2)good.transform.position);
+				OrbFactory.CreateCollectionOrb(lotteryServerData_local[0].actions["EARN"][0], good.transform.position);
 				if(reward.reference == "hard") Messenger.Broadcast("hardCurrencyEarned", reward.amount, AnalyticsManager.HARDCURRENCYEARNEDCONTEXT.Lottery);
 			}
 			else
